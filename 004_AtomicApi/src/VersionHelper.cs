@@ -1,0 +1,49 @@
+using System;
+using System.Globalization;
+
+namespace Atomic.Api
+{
+    /// <summary>
+    /// Method to compare two versions of product SmartEdit
+    /// </summary>
+    public static class VersionHelper
+    {
+        /// <summary>
+        /// Check if there are any changes between the current version and a version passed as paramenter
+        /// </summary>
+        /// <returns>Major, Minor, Lower or None if there aren't any changes, if there is an invalid value None is returned.</returns>
+        public static VersionChange SmartEditVersionChanged(String currentVersion)
+        {
+            VersionChange changed = VersionChange.None;
+            try
+            {
+                if (!ConstantValues.SmartEditCurrentVersion.Equals(currentVersion))
+                {
+                    Double newCurrentVersion = Convert.ToDouble(currentVersion, System.Globalization.CultureInfo.InvariantCulture);
+                    Double oldCurrentVersion = Convert.ToDouble(ConstantValues.SmartEditCurrentVersion, System.Globalization.CultureInfo.InvariantCulture);
+
+                    //Check if the value is still the same for the first part of the version number
+                    if (((int)newCurrentVersion) < ((int)oldCurrentVersion))
+                    {
+                        changed = VersionChange.Major;
+                    }
+                    else if (newCurrentVersion < oldCurrentVersion)
+                    {
+                        changed = VersionChange.Minor;
+                    }
+
+                    if (newCurrentVersion > oldCurrentVersion)
+                    {
+                        changed = VersionChange.Lower;
+                    }
+                }
+                
+            }
+            catch (Exception) {
+            }
+
+            return changed;
+        }
+
+    }
+}
