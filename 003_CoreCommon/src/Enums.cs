@@ -21,7 +21,23 @@ namespace Core.Common
         Xml,
         Zip,
         Video,
-        Image
+        Image,
+        CSV,
+        LIFE,
+        MIND,
+        TXT,
+        JPG,
+        JPEG,
+        GIF,
+        PNG,
+        TIF,
+        BMP,
+        MP3,
+        M4A,
+        WAV,
+        AVI,
+        MP4,
+        WMV
     }
 
     public enum AppType
@@ -183,7 +199,8 @@ namespace Core.Common
         BookmarkExt = 5,
         File = 6,
         Character = 7,
-        Location = 8
+        Location = 8,
+        Image = 9
     }
 
     public enum LicenseStatus
@@ -196,7 +213,9 @@ namespace Core.Common
     public enum Logtype
     {
         LogStandard,
-        LogDebug
+        LogDebug,
+        Error,
+        Info
     }
 
     public static class Messages

@@ -461,7 +461,7 @@ namespace Scribbler.Forms
                             break;
                         }
                     }
-                    else if (start == SmartEditScans.SentenceLengths)
+                    else if (start == SmartEditScans.SentenceLength)
                     {
                         if (LocalObject.DocScanner.SentenceLengths.Count > 0)
                         {
@@ -561,7 +561,7 @@ namespace Scribbler.Forms
                             {
                                 WordFocusedRowChanged();
                             }
-                            else if (ActiveResults == SmartEditScans.Nouns)
+                            else if (ActiveResults == SmartEditScans.ProperNouns)
                             {
                                 NounsFocusedRowChanged();
                             }
@@ -573,11 +573,11 @@ namespace Scribbler.Forms
                             {
                                 TagsFocusedRowChanged();
                             }
-                            else if (ActiveResults == SmartEditScans.SentenceStarts)
+                            else if (ActiveResults == SmartEditScans.SentenceStarter)
                             {
                                 SenStartFocusedRowChanged();
                             }
-                            else if (ActiveResults == SmartEditScans.MonitoredWords)
+                            else if (ActiveResults == SmartEditScans.Monitered)
                             {
                                 MonitoredFocusedRowChanged();
                             }
@@ -585,7 +585,7 @@ namespace Scribbler.Forms
                             {
                                 RedundanciesFocuesedRowChanged();
                             }
-                            else if (ActiveResults == SmartEditScans.Homophones)
+                            else if (ActiveResults == SmartEditScans.Homonym)
                             {
                                 MisusedFocusedRowChanged();
                             }

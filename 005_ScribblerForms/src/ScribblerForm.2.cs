@@ -45,7 +45,7 @@ namespace Scribbler.Forms
                 this.newFolderBtn.Enabled = this.panelControlLeft.Visible;
                 this.renameBtn.Enabled = this.panelControlLeft.Visible && this.ActiveControl == tree;
                 this.deleteBtn.Enabled = this.panelControlLeft.Visible;
-                this.moveToFragmentsBtn.Enabled = this.panelControlLeft.Visible && section == ItemSection.Content;
+                this.moveToFragmentsBtn.Enabled = this.panelControlLeft.Visible && section == ItemSection.Book;
                 this.moveToDocumentBtn.Enabled = this.panelControlLeft.Visible && section == ItemSection.Fragments;
                 this.AddImage.Enabled = this.panelControlLeft.Visible && section == ItemSection.Research;
                 this.AddBookmark.Enabled = this.panelControlLeft.Visible && section == ItemSection.Research;
@@ -57,25 +57,25 @@ namespace Scribbler.Forms
                     var item = this.GetItemForFocusedNode();
                     if (item != null)
                     {
-                        this.deleteBtn.Enabled = item.ItemType != ItemType.Section && this.ActiveControl == tree;
-                        if (section == ItemSection.Fragments && item.ItemType == ItemType.Section)
+                        this.deleteBtn.Enabled = item.ItemType != ItemType.Book && this.ActiveControl == tree;
+                        if (section == ItemSection.Fragments && item.ItemType == ItemType.Book)
                         {
                             this.renameBtn.Enabled = false;
                             this.moveToDocumentBtn.Enabled = false;
                         }
-                        else if (section == ItemSection.Content && item.ItemType == ItemType.Section)
+                        else if (section == ItemSection.Book && item.ItemType == ItemType.Book)
                         {
                             this.moveToFragmentsBtn.Enabled = false;
                         }
-                        else if (section == ItemSection.Research && item.ItemType == ItemType.Section)
+                        else if (section == ItemSection.Research && item.ItemType == ItemType.Book)
                         {
                             this.renameBtn.Enabled = false;
-                            this.EditBookmarkBtn.Enabled = item.ItemType == ItemType.Bookmark;
+                            this.EditBookmarkBtn.Enabled = item.ItemType == ItemType.BookmarkExt;
                         }
 
-                        this.newFolderBtn.Enabled = item.ItemType != ItemType.File && item.ItemType != ItemType.Note;
+                        this.newFolderBtn.Enabled = item.ItemType != ItemType.Scene && item.ItemType != ItemType.Note;
                         this.newSceneBtn.Enabled = item.ItemType != ItemType.Note;
-                        this.openBtn.Enabled = item.ItemType == ItemType.File || item.ItemType == ItemType.Note || item.ItemType == ItemType.Exfile || item.ItemType == ItemType.Bookmark;
+                        this.openBtn.Enabled = item.ItemType == ItemType.Scene || item.ItemType == ItemType.Note || item.ItemType == ItemType.File || item.ItemType == ItemType.BookmarkExt;
                     }
                 }
 
@@ -482,7 +482,7 @@ namespace Scribbler.Forms
                 return ItemSection.Research;
             }
 
-            return ItemSection.Content;
+            return ItemSection.Book;
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace Scribbler.Forms
             {
                 return this.treeListFragments;
             }
-            if (item.ItemSection == ItemSection.Content)
+            if (item.ItemSection == ItemSection.Book)
             {
                 return this.treeListManuscript;
             }
@@ -554,7 +554,7 @@ namespace Scribbler.Forms
                         {
                             var item = (TreeItemViewModel)tree.GetDataRecordByNode(hit.Node);
                             if (item != null && item != this._activeItem
-                                && (item.ItemType == ItemType.File || item.ItemType == ItemType.Note))
+                                && (item.ItemType == ItemType.Scene || item.ItemType == ItemType.Note))
                             {
                                 this.OpenTreeItem(item);
 
@@ -582,7 +582,7 @@ namespace Scribbler.Forms
                 {
                     var item = (TreeItemViewModel)tree.GetDataRecordByNode(hit.Node);
 
-                    if (item.ItemType == ItemType.Section || item.ItemType == ItemType.Heading)
+                    if (item.ItemType == ItemType.Book || item.ItemType == ItemType.Folder)
                     {
                         if (hit.Node.HasChildren)
                         {
@@ -596,7 +596,7 @@ namespace Scribbler.Forms
                             }
                         }
                     }
-                    else if (item.ItemType == ItemType.File || item.ItemType == ItemType.Note)
+                    else if (item.ItemType == ItemType.Scene || item.ItemType == ItemType.Note)
                     {
                         if (hit.Node.HasChildren && !hit.Node.Expanded)
                         {
@@ -650,7 +650,7 @@ namespace Scribbler.Forms
             var rec = false;
             if (item != null)
             {
-                if (item.ItemType == ItemType.File)
+                if (item.ItemType == ItemType.Scene)
                 {
                     this.ProcessFileOpen(item);
                     if (firstOpen)
@@ -695,7 +695,7 @@ namespace Scribbler.Forms
 
                 if (rec)
                 {
-                    this._bookService.UpdateRecentlyOpened(this._viewModel.RecentTree, item, AtomicAction.Add);
+                    this._bookService.UpdateRecentlyOpened(this._viewModel.RecentTree, item, AtomicAction.Open);
                     if (this.xtraTabControlWordProcessor.SelectedTabPage == this.xtraTabStartPage && this.xtraTabStartPage.PageVisible)
                     {
                         this.RedrawRecentStartPageList();
@@ -798,7 +798,7 @@ namespace Scribbler.Forms
                 {
                     if (!this._appLoading)
                     {
-                        this._bookService.UpdateRecentlyOpened(this._viewModel.RecentTree, this._activePage.PageItemDetails, AtomicAction.Add);
+                        this._bookService.UpdateRecentlyOpened(this._viewModel.RecentTree, this._activePage.PageItemDetails, AtomicAction.Open);
                     }
 
                     if (searchFormOpen)

@@ -67,11 +67,11 @@ namespace Scribbler.Forms
                         if (model != null)
                         {
                             _bookService.RenameItem(model.ID, model.Caption);
-                            if (model.ItemType == ItemType.Section)
+                            if (model.ItemType == ItemType.Book)
                             {
                                 UpdateCaption();
                             }
-                            else if (model.ItemType == ItemType.Document)
+                            else if (model.ItemType == ItemType.Scene)
                             {
                                 _wpPages.UpdateTabHeader(model);
                             }
@@ -108,11 +108,11 @@ namespace Scribbler.Forms
                 TreeItemViewModel v = (TreeItemViewModel)e.Node.TreeList.GetDataRecordByNode(e.Node);
                 if (v != null)
                 {
-                    if (v.ItemType == ItemType.Section)
+                    if (v.ItemType == ItemType.Book)
                     {
                         e.NodeImageIndex = -1;
                     }
-                    else if (v.ItemType == ItemType.Document)
+                    else if (v.ItemType == ItemType.Scene)
                     {
                         if (ActiveSmartEditResultItem == v && Settings != null && Settings.TrackScene && panelControlRight.Visible)
                         {
@@ -153,7 +153,7 @@ namespace Scribbler.Forms
                     {
                         e.NodeImageIndex = 1;
                     }
-                    else if (v.ItemType == ItemType.ExternalFile)
+                    else if (v.ItemType == ItemType.File)
                     {
                         _bookService.GetFileName(v);
                         AddedFileTypes fileType = GeneralHelper.GetExternalFileType(v.FileExtension);
@@ -183,7 +183,7 @@ namespace Scribbler.Forms
                 case (AddedFileTypes.CSV):
                     index = 31;
                     break;
-                case (AddedFileTypes.PDF):
+                case (AddedFileTypes.Pdf):
                     index = 38;
                     break;
                 case (AddedFileTypes.LIFE):
@@ -362,7 +362,7 @@ namespace Scribbler.Forms
                                 PageOpenAction(newDoc, true);
                                 if (!_appLoading)
                                 {
-                                    _bookService.UpdateRecentlyOpened(_viewModel.RecentTree, newDoc, AtomicAction.Created);
+                                    _bookService.UpdateRecentlyOpened(_viewModel.RecentTree, newDoc, AtomicAction.Open);
                                 }
                                 if (!panelControlRight.Visible)
                                 {
@@ -441,13 +441,13 @@ namespace Scribbler.Forms
                     var q = treeListFragments.GetDataRecordByNode(treeListFragments.FocusedNode);
                     var selectedItem = (TreeItemViewModel)q;
 
-                    if (selectedItem != null && selectedItem.ItemType != ItemType.Section)
+                    if (selectedItem != null && selectedItem.ItemType != ItemType.Book)
                     {
-                        var bookServiceResult = _bookService.MoveToNewSection(selectedItem.ID, StaticHelper.RootDocumentId, _viewModel.FragmentsTree, _viewModel.ContentTree, ItemSection.Content);
+                        var bookServiceResult = _bookService.MoveToNewSection(selectedItem.ID, StaticHelper.RootDocumentId, _viewModel.FragmentsTree, _viewModel.ContentTree, ItemSection.Book);
 
                         if (bookServiceResult)
                         {
-                            selectedItem.ItemSection = ItemSection.Content;
+                            selectedItem.ItemSection = ItemSection.Book;
                             var count = _viewModel.ContentTree.Count(a => a.ParentId == StaticHelper.RootDocumentId);
                             selectedItem.TreePosition = count - 1;
                             treeListFragments.RefreshDataSource();
@@ -487,7 +487,7 @@ namespace Scribbler.Forms
                     var q = treeListManuscript.GetDataRecordByNode(treeListManuscript.FocusedNode);
                     var selectedItem = (TreeItemViewModel)q;
 
-                    if (selectedItem != null && selectedItem.ItemType != ItemType.Section)
+                    if (selectedItem != null && selectedItem.ItemType != ItemType.Book)
                     {
                         _docsTreeViewState.SaveState();
                         _fragsTreeViewState.SaveState();
@@ -595,7 +595,7 @@ namespace Scribbler.Forms
                 {
                     var q = tree.GetDataRecordByNode(tree.FocusedNode);
                     var selectedItem = (TreeItemViewModel)q;
-                    if (selectedItem != null && selectedItem.ItemType != ItemType.Section)
+                    if (selectedItem != null && selectedItem.ItemType != ItemType.Book)
                     {
                         var theList = GetModelForTree(tree);
                         if (XtraMessageBox.Show(GetDeleteMessageForItem(tree.FocusedNode, selectedItem), "Question", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes)
@@ -625,15 +625,15 @@ namespace Scribbler.Forms
                             {
                                 foreach (TreeItemViewModel item in deleteItems)
                                 {
-                                    if (item.ItemType == ItemType.Document)
+                                    if (item.ItemType == ItemType.Scene)
                                     {
                                         _wpPages.ClosePage(item.ID);
-                                        _bookService.UpdateRecentlyOpened(_viewModel.RecentTree, item, AtomicAction.Deleted);
+                                        _bookService.UpdateRecentlyOpened(_viewModel.RecentTree, item, AtomicAction.Delete);
                                     }
                                     else if (item.ItemType == ItemType.Note)
                                     {
                                         _notePanels.CloseNote(item.ID);
-                                        _bookService.UpdateRecentlyOpened(_viewModel.RecentTree, item, AtomicAction.Deleted);
+                                        _bookService.UpdateRecentlyOpened(_viewModel.RecentTree, item, AtomicAction.Delete);
                                     }
                                     RemoveItemFromSearchResults(item);
                                 }
@@ -784,7 +784,7 @@ namespace Scribbler.Forms
                 {
                     var source = (TreeItemViewModel)e.SourceNode.TreeList.GetDataRecordByNode(e.SourceNode);
                     var dest = (TreeItemViewModel)e.SourceNode.TreeList.GetDataRecordByNode(e.DestinationNode);
-                    if (source.ItemType == ItemType.Folder && dest.ItemType != ItemType.Folder && dest.ItemType != ItemType.Section)
+                    if (source.ItemType == ItemType.Folder && dest.ItemType != ItemType.Folder && dest.ItemType != ItemType.Book)
                     {
                         e.Cancel = true;
                     }

@@ -257,11 +257,11 @@ namespace Scribbler.Forms {
                         }
 
                         XtraMessageBox.Show("Backup complete.", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        Logger.Log("Backup complete.", Logtype.Information);
+                        Logger.Log("Backup complete.", Logtype.Info);
                     }
                     catch (Exception ex)
                     {
-                        Logger.Log("Unable to backup to folder: " + ex.Message, Logtype.Information);
+                        Logger.Log("Unable to backup to folder: " + ex.Message, Logtype.Info);
                         XtraMessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     finally { Cursor.Current = Cursors.Default; }
@@ -281,7 +281,7 @@ namespace Scribbler.Forms {
                 var dataItem = (TreeItemViewModel)(parentNode.TreeList.GetDataRecordByNode(node));
                 if (dataItem != null && dataItem.ItemType != ItemType.Note)
                 {
-                    if (dataItem.ItemType == ItemType.Manuscript)
+                    if (dataItem.ItemType == ItemType.Scene)
                     {
                         scenes.Add(dataItem);
                     }
@@ -330,11 +330,11 @@ namespace Scribbler.Forms {
 
                         XtraMessageBox.Show("Export complete.", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
-                        Logger.Log("Export complete.", Logtype.Information);
+                        Logger.Log("Export complete.", Logtype.Info);
                     }
                     catch (Exception ex)
                     {
-                        Logger.Log("Unable to export: " + ex.Message, Logtype.Information);
+                        Logger.Log("Unable to export: " + ex.Message, Logtype.Info);
                         XtraMessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     finally { Cursor.Current = Cursors.Default; }
@@ -585,17 +585,17 @@ namespace Scribbler.Forms {
         {
             if (item != null)
             {
-                if (item.ItemType == ItemType.ExternalFile)
+                if (item.ItemType == ItemType.File)
                 {
                     ExternalFileOpenAction(item);
                     return;
                 }
-                if (item.ItemType == ItemType.Bookmark)
+                if (item.ItemType == ItemType.BookmarkExt)
                 {
                     BookmarkOpenAction(item);
                     return;
                 }
-                if (item.ItemType == ItemType.Note || item.ItemType == ItemType.Manuscript)
+                if (item.ItemType == ItemType.Note || item.ItemType == ItemType.Scene)
                 {
                     PageOpenAction(item);
                 }

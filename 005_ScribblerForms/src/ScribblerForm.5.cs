@@ -50,7 +50,7 @@ namespace Scribbler.Forms
         {
             if (ribbonControl1.SelectedPage == ribbonPageSmartEdit)
                 return;
-            if (ribbon == SwitchRibbonAction.Write)
+            if (ribbon == SwitchRibbonAction.WordProcessor)
             {
                 if (ribbonControl1.SelectedPage != homeRibbonPageWP)
                     ribbonControl1.SelectedPage = homeRibbonPageWP;

@@ -88,7 +88,7 @@ namespace Scribbler.Forms
 
 					foreach (string fileName in fileNames)
 					{
-						string importFolder = string.Format("{0}{1}", GeneralHelper.GetOsFolder(OsFolders.Home), "Import");
+						string importFolder = string.Format("{0}{1}", GeneralHelper.GetOsFolder(OsFolders.AppDataAs), "Import");
 						Directory.CreateDirectory(importFolder);
 						if (File.Exists(fileName))
 						{
@@ -194,7 +194,7 @@ namespace Scribbler.Forms
 				TreeItemViewModel selectedTreeItem = GetItemForFocusedNode();
 				if (selectedTreeItem != null)
 				{
-					if (selectedTreeItem.ItemType == ItemType.Bookmark)
+					if (selectedTreeItem.ItemType == ItemType.BookmarkExt)
 					{
 						string oldUrl = _bookService.GetBookmark(selectedTreeItem.ID);
 						var bookmarkDlg = new BookmarkDlg(oldUrl, selectedTreeItem.Caption);

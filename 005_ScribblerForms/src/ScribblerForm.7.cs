@@ -41,7 +41,7 @@ namespace Scribbler.Forms
             }
             else if (comboBoxResults.SelectedIndex == 3)
             {
-                ActiveResults = SmartEditScans.Monitored;
+                ActiveResults = SmartEditScans.Monitered;
             }
             else if (comboBoxResults.SelectedIndex == 4)
             {
@@ -53,19 +53,19 @@ namespace Scribbler.Forms
             }
             else if (comboBoxResults.SelectedIndex == 6)
             {
-                ActiveResults = SmartEditScans.Misused;
+                ActiveResults = SmartEditScans.Homonym;
             }
             else if (comboBoxResults.SelectedIndex == 7)
             {
-                ActiveResults = SmartEditScans.Clichés;
+                ActiveResults = SmartEditScans.Cliches;
             }
             else if (comboBoxResults.SelectedIndex == 8)
             {
-                ActiveResults = SmartEditScans.SenStart;
+                ActiveResults = SmartEditScans.SentenceStarter;
             }
             else if (comboBoxResults.SelectedIndex == 9)
             {
-                ActiveResults = SmartEditScans.SenLength;
+                ActiveResults = SmartEditScans.SentenceLength;
             }
             else if (comboBoxResults.SelectedIndex == 10)
             {
@@ -73,7 +73,7 @@ namespace Scribbler.Forms
             }
             else if (comboBoxResults.SelectedIndex == 11)
             {
-                ActiveResults = SmartEditScans.Nouns;
+                ActiveResults = SmartEditScans.ProperNouns;
             }
             else if (comboBoxResults.SelectedIndex == 12)
             {
@@ -85,7 +85,7 @@ namespace Scribbler.Forms
             }
             else if (comboBoxResults.SelectedIndex == 14)
             {
-                ActiveResults = SmartEditScans.ForeignWords;
+                ActiveResults = SmartEditScans.Foreign;
             }
             else
             {
@@ -149,7 +149,7 @@ namespace Scribbler.Forms
                         _sceneList.AddRange(GetScenesFromParentNode(tree.FocusedNode));
                     }
                 }
-                else if (Scope == SmartEditScope.Book)
+                else if (Scope == SmartEditScope.Document)
                 {
                     TreeItemViewModel _rootItem = _viewModel.ContentTree.FirstOrDefault(i => i.ParentId == 0);
                     if (_rootItem != null)
@@ -474,11 +474,11 @@ namespace Scribbler.Forms
                 }
                 else if (smartEditDocumentBtn.Down == true)
                 {
-                    Scope = SmartEditScope.Book;
+                    Scope = SmartEditScope.Document;
                 }
                 else
                 {
-                    Scope = SmartEditScope.Proof;
+                    Scope = SmartEditScope.Scene;
                 }
                 GetSettings();
                 Settings.Scope = Scope.ToString();
@@ -571,19 +571,19 @@ namespace Scribbler.Forms
             {
                   SmartEditScans.Phrases,
                   SmartEditScans.Words,
-                  SmartEditScans.SenStart,
-                  SmartEditScans.SenLength,
+                  SmartEditScans.SentenceStarter,
+                  SmartEditScans.SentenceLength,
                   SmartEditScans.Punctuation,
                   SmartEditScans.Adverbs,
-                  SmartEditScans.Monitored,
+                  SmartEditScans.Monitered,
                   SmartEditScans.Redundancies,
-                  SmartEditScans.Misused,
-                  SmartEditScans.Clichés,
+                  SmartEditScans.Homonym,
+                  SmartEditScans.Cliches,
                   SmartEditScans.Tags,
-                  SmartEditScans.Nouns,
+                  SmartEditScans.ProperNouns,
                   SmartEditScans.Acronyms,
                   SmartEditScans.Profanity,
-                  SmartEditScans.ForeignWords,
+                  SmartEditScans.Foreign,
 
             };
             RunSingleChecks(toRun);
@@ -636,14 +636,14 @@ namespace Scribbler.Forms
                          SmartEditScans.Phrases,
                          SmartEditScans.Words,
                          SmartEditScans.Adverbs,
-                         SmartEditScans.Monitored,
+                         SmartEditScans.Monitered,
                          SmartEditScans.Redundancies,
-                         SmartEditScans.Misused,
-                         SmartEditScans.Clichés,
-                         SmartEditScans.Nouns,
+                         SmartEditScans.Homonym,
+                         SmartEditScans.Cliches,
+                         SmartEditScans.ProperNouns,
                          SmartEditScans.Acronyms,
                          SmartEditScans.Profanity,
-                         SmartEditScans.ForeignWords,
+                         SmartEditScans.Foreign,
 
                 };
                 RunSingleChecks(toRun);
@@ -671,7 +671,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Adverbs, SmartEditScans.Monitored, SmartEditScans.Redundancies, SmartEditScans.Misused, SmartEditScans.Clichés, SmartEditScans.Tags, SmartEditScans.Nouns, SmartEditScans.Acronyms, SmartEditScans.Profanity, SmartEditScans.ForeignWords });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Adverbs, SmartEditScans.Monitered, SmartEditScans.Redundancies, SmartEditScans.Homonym, SmartEditScans.Cliches, SmartEditScans.Tags, SmartEditScans.ProperNouns, SmartEditScans.Acronyms, SmartEditScans.Profanity, SmartEditScans.Foreign });
             }
             catch (Exception ex)
             {
@@ -683,7 +683,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.SenStart, SmartEditScans.SenLength, SmartEditScans.Punctuation});
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.SentenceStarter, SmartEditScans.SentenceLength, SmartEditScans.Punctuation});
             }
             catch (Exception ex)
             {
@@ -731,7 +731,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Monitored });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Monitered });
             }
             catch (Exception ex)
             {
@@ -755,7 +755,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Misused });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Homonym });
             }
             catch (Exception ex)
             {
@@ -767,7 +767,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Clichés });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Cliches });
             }
             catch (Exception ex)
             {
@@ -791,7 +791,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Nouns });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.ProperNouns });
             }
             catch (Exception ex)
             {
@@ -827,7 +827,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.ForeignWords });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.Foreign });
             }
             catch (Exception ex)
             {
@@ -839,7 +839,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.SenStart });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.SentenceStarter });
             }
             catch (Exception ex)
             {
@@ -851,7 +851,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.SenLength });
+                RunSubSetOfChecks(new List<SmartEditScans> { SmartEditScans.SentenceLength });
             }
             catch (Exception ex)
             {

@@ -59,7 +59,7 @@ namespace Scribbler.Forms
             _bookService = bookService;
             _settingsService = settingsService;
             _atomicFile = book;
-            Config.AppplicationType = AppType.Scribbler;
+            Config.AppplicationType = AppType.AtomicScribbler;
         }
 
         private void AppLoad(object sender, EventArgs e)
@@ -113,7 +113,7 @@ namespace Scribbler.Forms
 
             var versionStatus = _bookService.DoBookVersionCheckAndUpdate(_atomicFile);
 
-            if (versionStatus == VersionStatus.NotSupported)
+            if (versionStatus == VersionStatus.DbMajorVersionHigherThanSoftware)
             {
                 var dbBookVersion = _bookService.GetDbBookVersion();
                 var msg = $"This is a version {dbBookVersion} project. You are running version 4.3 of Atomic Scribbler. You need to upgrade Atomic Scribbler on this PC before opening this project";
@@ -124,7 +124,7 @@ namespace Scribbler.Forms
                 return;
             }
 
-            if (versionStatus == VersionStatus.Failed)
+            if (versionStatus == VersionStatus.UnknownError)
             {
                 _bookService.GetDbBookVersion();
                 var msg = "There was a problem upgrading the project to version 4.3. Contact Atomic Scribbler support for assistance.";
@@ -135,7 +135,7 @@ namespace Scribbler.Forms
                 return;
             }
 
-            if (versionStatus == VersionStatus.UpdateFailed)
+            if (versionStatus == VersionStatus.MajorVersionUpdateFailed)
             {
                 var msg = "Unable to update project to version 4.3.";
                 Logger.Log(msg, Logtype.Error);
@@ -145,7 +145,7 @@ namespace Scribbler.Forms
                 return;
             }
 
-            if (versionStatus == VersionStatus.Upgraded)
+            if (versionStatus == VersionStatus.MajorVersionUpdated)
             {
                 XtraMessageBox.Show("This project has been upgraded to Atomic Scribbler version 4.3.", "Information",
                     MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -492,7 +492,7 @@ namespace Scribbler.Forms
                     SaveTreeState(treeListManuscript);
                     SaveTreeState(treeListFragments);
                     SaveTreeState(treeListResearch);
-                    _bookService.UpdateDisplayTreeData(_viewModel.ContentTree, ItemSection.Manuscript);
+                    _bookService.UpdateDisplayTreeData(_viewModel.ContentTree, ItemSection.Book);
                     _bookService.UpdateDisplayTreeData(_viewModel.FragmentsTree, ItemSection.Fragments);
                     _bookService.UpdateDisplayTreeData(_viewModel.ResearchTree, ItemSection.Research);
 

@@ -13,7 +13,7 @@ namespace AtomicService.Implementation
             var settings = new AppSettings();
             try
             {
-                var file = string.Format("{0}\\{1}", GeneralHelper.GetOsFolder(OsFolders.Settings), "settings.dat");
+                var file = string.Format("{0}\\{1}", GeneralHelper.GetOsFolder(OsFolders.AppDataAs), "settings.dat");
                 settings.ReadSettingsFile(file);
             }
             catch (Exception ex)
@@ -26,7 +26,7 @@ namespace AtomicService.Implementation
 
         public void SaveAppSettings(AppSettings settings)
         {
-            var file = string.Format("{0}\\{1}", GeneralHelper.GetOsFolder(OsFolders.Settings), "settings.dat");
+            var file = string.Format("{0}\\{1}", GeneralHelper.GetOsFolder(OsFolders.AppDataAs), "settings.dat");
             settings.WriteSettingsFile(file);
         }
 

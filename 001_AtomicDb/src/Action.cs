@@ -1,0 +1,7 @@
+namespace AtomicDb
+{
+    public abstract class Action
+    {
+        public string ConnectionString { get; set; }
+    }
+}

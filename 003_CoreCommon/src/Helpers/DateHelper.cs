@@ -1,0 +1,12 @@
+using System;
+
+namespace Core.Common
+{
+    public static class DateHelper
+    {
+        public static long CurrentDateTimeUtc()
+        {
+            return DateTime.UtcNow.Ticks;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core.Common.Settings
+{
+    public class EngineSettings
+    {
+        public ProSettings SmartEditProSettings { get; set; }
+
+        public string ExeFolder { get; set; }
+    }
+}
