@@ -597,7 +597,7 @@ namespace Scribbler.Forms {
                 }
                 if (item.ItemType == ItemType.Note || item.ItemType == ItemType.Scene)
                 {
-                    PageOpenAction(item);
+                    PageOpenAction(item, false);
                 }
             }
         }

@@ -12,7 +12,7 @@ using DevExpress.XtraTreeList.Nodes;
 using AtomicBiz;
 using DevExpress.Data.Filtering;
 using System.Drawing;
-using Scribbler.Code.WordProcessorHelper;
+using static Scribbler.Code.WordProcessorHelper;
 using DevExpress.XtraSplashScreen;
 using DevExpress.XtraTreeList.ViewInfo;
 using Core.Engine;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 
 namespace Core.Common
@@ -53,5 +54,14 @@ namespace Core.Common
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllLines(file, lines);
         }
+
+        public static void OpenUrl(string url, bool newWindow = true)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", url);
+            else
+                Process.Start(url);
+        }
     }
 }
+

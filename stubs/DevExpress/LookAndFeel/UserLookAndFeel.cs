@@ -1,0 +1,36 @@
+// Stand-in for DevExpress (not served by any registry here): skins (light "Office 2013", dark "Office 2016 Black").
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace DevExpress.LookAndFeel
+{
+    public partial class UserLookAndFeel
+    {
+        public static UserLookAndFeel Default { get; } = new UserLookAndFeel();
+
+        public string SkinName { get; private set; } = "Office 2013";
+
+        internal bool Dark => SkinName == "Office 2016 Black";
+
+        public void SetSkinStyle(string skinName)
+        {
+            bool wasDark = Dark;
+            SkinName = skinName;
+            if (Dark || wasDark)
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().ToList()) Apply(form);
+            }
+        }
+
+        internal Color BackColor => Dark ? Color.FromArgb(45, 45, 45) : Color.Empty;
+
+        internal void Apply(Control control)
+        {
+            if (!(control is CheckBox box && box.Checked && box.Appearance == Appearance.Button)) control.BackColor = BackColor;
+            control.ForeColor = Dark ? Color.FromArgb(220, 220, 220) : Color.Empty;
+            foreach (Control child in control.Controls) Apply(child);
+        }
+    }
+}
