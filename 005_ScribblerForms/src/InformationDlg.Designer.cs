@@ -3,14 +3,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using AtomicBiz.View_Models;
 using Core.Common;
-using Core.Common.Response;
 using Core.Engine;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.DXErrorProvider;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
-using DevExpress.XtraSplashScreen;
 using DevExpress.XtraTreeList;
 
 namespace Scribbler.Forms

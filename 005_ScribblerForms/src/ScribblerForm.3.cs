@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using AtomicService.Contracts;
-using AtomicBiz.Interfaces;
 using System.Diagnostics;
 using System.Drawing;
 using AtomicBiz.View_Models;
@@ -20,9 +18,7 @@ using DevExpress.XtraSpellChecker;
 using Scribbler.Code.Interfaces;
 using DevExpress.XtraGrid.Columns;
 using Scribbler.Code;
-using DevExpress.XtraRichEdit.Model;
 using Core.Forms;
-using Atomic.Api.Modules;
 using System.Security.Cryptography;
 
 

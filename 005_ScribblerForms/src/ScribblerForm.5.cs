@@ -10,18 +10,13 @@ using Core.Common;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using AtomicBiz;
-using DevExpress.Data.Filtering;
 using System.Drawing;
 using static Scribbler.Code.WordProcessorHelper;
-using DevExpress.XtraSplashScreen;
 using DevExpress.XtraTreeList.ViewInfo;
 using Core.Engine;
 using System.IO;
 using DevExpress.XtraRichEdit.API.Native;
-using Core.Engine.Compile;
-using DevExpress.XtraRichEdit.Export;
 using Scribbler.Code.Interfaces;
-using DevExpress.Office.History;
 
 namespace Scribbler.Forms
 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using System.Linq;
-using AtomicService.Project;
 using AtomicBiz;
 using AtomicBiz.View_Models;
 using Core.Common;
@@ -18,7 +17,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.Data;
-using DevExpress.XtraRichEdit.Layout;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraSpellChecker;
 using DevExpress.XtraTab;
@@ -27,10 +25,6 @@ using DevExpress.XtraBars.Ribbon;
 using Scribbler.Code.Interfaces;
 using Scribbler.ApiCalls;
 using Scribbler.Code;
-using Scribbler.Code.CodeUtils;
-using Scribbler.Code.Services;
-using Scribbler.Code.Tree;
-using Scribbler.Code.Utils;
 using Scribbler.Forms.Search;
 
 namespace Scribbler.Forms

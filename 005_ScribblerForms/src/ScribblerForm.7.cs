@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraRichEdit;
 using DevExpress.XtraRichEdit.API.Native;
-using DevExpress.XtraRichEdit.Commands;
-using DevExpress.XtraRichEdit.Model.History;
 using DevExpress.XtraSpellChecker;
 using DevExpress.XtraTab;
 using DevExpress.XtraTreeList;

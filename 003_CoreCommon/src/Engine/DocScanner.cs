@@ -165,6 +165,7 @@ namespace Core.Engine
                 }
             }
             PhraseCounterList.RemoveAll(p => covered.TryGetValue(p.Word1, out var c) && c >= p.Count);
+            _counters = null;
 
             SentenceLengths.Clear();
             if (checks.Contains(SmartEditScans.SentenceLength))

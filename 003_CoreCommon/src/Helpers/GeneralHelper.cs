@@ -5,7 +5,7 @@ using System.IO;
 
 namespace Core.Common
 {
-    public static class GeneralHelper
+    public static partial class GeneralHelper
     {
         public static string GetOsFolder(OsFolders folder)
         {

@@ -2,7 +2,7 @@ using System;
 
 namespace Core.Common
 {
-    public static class StringsHelper
+    public static partial class StringsHelper
     {
         public static string GetAfter(string text, string find, bool caseSensitive)
         {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
-using System.Globalization;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DevExpress.XtraRichEdit.API.Native;
@@ -41,6 +41,8 @@ namespace DevExpress.XtraRichEdit
         private RichEditViewType _viewType = RichEditViewType.PrintLayout;
         private bool _marking, _marked;
         private float _zoom = 1f;
+        private int _checkedLength;
+        private static readonly FieldInfo DocField = typeof(TextBoxBase).GetField("document", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public RichEditControl()
         {
@@ -62,7 +64,7 @@ namespace DevExpress.XtraRichEdit
             Box.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
             Box.MouseWheel += (s, e) => OnMouseWheel(e);
             Box.MouseUp += SpellMenu;
-            _spellTimer.Tick += (s, e) => { _spellTimer.Stop(); CheckSpelling(); };
+            _spellTimer.Tick += (s, e) => { _spellTimer.Stop(); CheckTyping(); };
             SpellChecker.Changed += SpellingChanged;
         }
 
@@ -159,27 +161,65 @@ namespace DevExpress.XtraRichEdit
                 BeginInvoke((Action)CheckSpelling);
         }
 
-        private void CheckSpelling()
+        private void CheckSpelling() => CheckSpelling(0, int.MaxValue);
+
+        private void CheckTyping()
+        {
+            string text = Box.Text;
+            int caret = Math.Min(Box.SelectionStart, text.Length);
+            if (text.Length == 0 || Math.Abs(text.Length - _checkedLength) > 100)
+            {
+                CheckSpelling();
+                return;
+            }
+            int from = caret > 0 ? text.LastIndexOf('\n', caret - 1) : -1;
+            from = from <= 0 ? 0 : text.LastIndexOf('\n', from - 1) + 1;
+            int to = text.IndexOf('\n', caret);
+            CheckSpelling(from, to < 0 ? text.Length : to);
+        }
+
+        private void Recalc(bool suspend)
+        {
+            var doc = DocField?.GetValue(Box);
+            doc?.GetType().GetMethod(suspend ? "SuspendRecalc" : "ResumeRecalc", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(doc, suspend ? null : new object[] { true });
+        }
+
+        private void CheckSpelling(int from, int to)
         {
             bool check = SpellChecker != null && SpellChecker.SpellCheckMode == SpellCheckMode.AsYouType;
             if (!check && !_marked)
                 return;
             _marking = true;
-            int start = Box.SelectionStart, length = Box.SelectionLength, pos = 0;
+            int start = Box.SelectionStart, length = Box.SelectionLength;
             bool modified = Box.Modified;
             try
             {
-                var errors = check ? SpellChecker.Check(Box.Text) : new List<Tuple<int, int>>();
+                string text = Box.Text;
+                to = Math.Min(to, text.Length);
+                int pos = from = Math.Min(from, to);
+                var errors = check ? SpellChecker.Check(text.Substring(from, to - from)) : new List<Tuple<int, int>>();
+                var changes = new List<Tuple<int, int, Color>>();
                 foreach (var err in errors)
                 {
-                    Unmark(pos, err.Item1 - pos);
-                    Box.Select(err.Item1, err.Item2);
+                    FindMarks(text, pos, from + err.Item1 - pos, changes);
+                    Box.Select(from + err.Item1, err.Item2);
                     if (Box.SelectionColor.ToArgb() != MarkColor.ToArgb())
-                        Box.SelectionColor = MarkColor;
-                    pos = err.Item1 + err.Item2;
+                        changes.Add(Tuple.Create(from + err.Item1, err.Item2, MarkColor));
+                    pos = from + err.Item1 + err.Item2;
                 }
-                Unmark(pos, Box.TextLength - pos);
-                _marked = errors.Count > 0;
+                FindMarks(text, pos, to - pos, changes);
+                if (changes.Count > 0)
+                {
+                    Recalc(true);
+                    foreach (var c in changes)
+                    {
+                        Box.Select(c.Item1, c.Item2);
+                        Box.SelectionColor = c.Item3;
+                    }
+                    Recalc(false);
+                }
+                _marked = errors.Count > 0 || (_marked && to - from < text.Length);
+                _checkedLength = text.Length;
             }
             finally
             {
@@ -189,18 +229,25 @@ namespace DevExpress.XtraRichEdit
             }
         }
 
-        private void Unmark(int start, int length)
+        private void FindMarks(string text, int start, int length, List<Tuple<int, int, Color>> changes)
         {
             if (length <= 0)
                 return;
+            int line = text.IndexOf('\n', start, length);
+            if (line >= 0)
+            {
+                FindMarks(text, start, line - start, changes);
+                FindMarks(text, line + 1, start + length - line - 1, changes);
+                return;
+            }
             Box.Select(start, length);
             var color = Box.SelectionColor;
             if (color.ToArgb() == MarkColor.ToArgb())
-                Box.SelectionColor = Box.ForeColor;
+                changes.Add(Tuple.Create(start, length, Box.ForeColor));
             else if (color.IsEmpty && length > 1)
             {
-                Unmark(start, length / 2);
-                Unmark(start + length / 2, length - length / 2);
+                FindMarks(text, start, length / 2, changes);
+                FindMarks(text, start + length / 2, length - length / 2, changes);
             }
         }
 
