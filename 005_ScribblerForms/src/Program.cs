@@ -43,14 +43,19 @@ namespace Scribbler
                 var folder = Path.GetFileName(path) == AtomicConst.AtomicFolderFile ? Path.GetDirectoryName(path) : path;
                 if (!bookService.BookExists(folder))
                 {
-                    Directory.CreateDirectory(folder);
                     if (!bookService.CanCreateBook(folder, out var message))
                     {
                         XtraMessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return null;
                     }
 
-                    bookService.CreateBook(folder, Path.GetFileName(folder));
+                    var root = bookService.CreateBook(folder, Path.GetFileName(folder));
+                    var error = root?.Messages.FirstOrDefault(m => m.Type != 0);
+                    if (root == null || error != null)
+                    {
+                        XtraMessageBox.Show(error?.Text ?? "Unable to create the project.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return null;
+                    }
                 }
 
                 return Path.Combine(folder, AtomicConst.AtomicFolderFile);

@@ -22,6 +22,7 @@ namespace Scribbler.Forms
             this.ribbonControl1 = new RibbonControl();
             this.richEditBarController1 = new DevExpress.XtraRichEdit.RichEditBarController(this.components);
             this.showLineSpacingFormItem1 = new DevExpress.XtraRichEdit.UI.ShowLineSpacingFormItem();
+            this.checkSpellingItem1 = new DevExpress.XtraRichEdit.UI.CheckSpellingItem();
             this.spellChecker1 = new DevExpress.XtraSpellChecker.SpellChecker(this.components);
             this.spellCheckerNotes = new DevExpress.XtraSpellChecker.SpellChecker(this.components);
             this.sharedDictionaryStorage = new DevExpress.XtraSpellChecker.SharedDictionaryStorage(this.components);
@@ -118,6 +119,9 @@ namespace Scribbler.Forms
             this.showLineSpacingFormItem1.Caption = "Line Spacing";
             this.ribbonControl1.Items.Add(this.showLineSpacingFormItem1);
             this.richEditBarController1.BarItems.Add(this.showLineSpacingFormItem1);
+            this.checkSpellingItem1.Caption = "Check Spelling";
+            this.ribbonControl1.Items.Add(this.checkSpellingItem1);
+            this.richEditBarController1.BarItems.Add(this.checkSpellingItem1);
 
             // help
             this.websiteBtn = this.Btn("Website", this.WebsiteClick);
@@ -175,15 +179,11 @@ namespace Scribbler.Forms
             this.aboutSmartEditBtn = this.Btn("About SmartEdit", this.AboutSmartEditClick);
             this.whatIsSmartEditBtn = this.Btn("What is SmartEdit?", this.WhatIsSmartEditClick);
             this.smartEditKbBtn = this.Btn("SmartEdit Knowledge Base", this.SmartEditKnowledgeBaseClick);
-            this.kbSmartEdit1Btn = this.Btn("About the Checks", this.kbSmartEdit1Click);
+            this.kbSmartEdit1Btn = this.Btn("What is SmartEdit?", this.kbSmartEdit1Click);
             this.kbSmartEdit2Btn = this.Btn("Getting Started", this.kbSmartEdit2Click);
             this.kbSmartEdit3Btn = this.Btn("Overview", this.kbSmartEdit3Click);
             this.kbSmartEdit4Btn = this.Btn("Punctuation Help", this.kbSmartEdit4Click);
             this.smartEditInstallBtn = this.Btn("Install SmartEdit", this.InstallSmartEditClick);
-            this.trialLicenseBtn = this.Btn("Licence", this.SmartEditLicenseClick);
-            this.trialBuyBtn = this.Btn("Buy SmartEdit", this.SmartEditBuyClick);
-            this.trialAboutBtn = this.Btn("About SmartEdit", this.AboutSmartEditClick);
-            this.trialWhatIsBtn = this.Btn("What is SmartEdit?", this.WhatIsSmartEditClick);
 
             // tab menu
             this.closeTabMenu = this.Btn("Close", this.closeTabClick);
@@ -202,8 +202,8 @@ namespace Scribbler.Forms
                 this.Group("Word Counts", this.barButtonItem4, this.barButtonItem6, this.fragmentsWordCountBtn, this.barStatsBtn));
             this.homeRibbonPageWP = this.Page("Write",
                 this.Group("Document", this.SaveButton, this.saveAsBtn, this.printBtn),
-                this.Group("Paragraph", this.paragraphBtn, this.showLineSpacingFormItem1),
-                this.Group("Spelling", this.spellCheckButtonItem),
+                this.Group("Paragraph", this.paragraphBtn),
+                this.Group("Spelling", this.checkSpellingItem1, this.spellCheckButtonItem),
                 this.Group("Word Count", this.barButtonItem4));
             this.ribbonPageView = this.Page("View",
                 this.Group("Sections", this.leftSectionBtn, this.rightSectionBtn),
@@ -221,7 +221,7 @@ namespace Scribbler.Forms
                 this.smartEditTrialGroup,
                 this.Group("Help", this.aboutSmartEditBtn, this.smartEditKbBtn, this.kbSmartEdit1Btn, this.kbSmartEdit2Btn, this.kbSmartEdit3Btn, this.kbSmartEdit4Btn));
             this.smartEditTrialRibbon = this.Page("SmartEdit",
-                this.Group("SmartEdit", this.smartEditInstallBtn, this.trialWhatIsBtn, this.trialAboutBtn, this.trialLicenseBtn, this.trialBuyBtn));
+                this.Group("SmartEdit", this.smartEditInstallBtn, this.whatIsSmartEditBtn, this.aboutSmartEditBtn, this.smartEditLicenseBtn, this.smartEditBuyBtn));
             this.ribbonPageHelp = this.Page("Help",
                 this.Group("Help", this.helpBtn, this.shortcutsBtn),
                 this.Group("Knowledge Base", this.knowledgeBaseBtn, this.kbScenesBtn, this.kbResearchBtn, this.kbBackupBtn),
@@ -580,6 +580,7 @@ namespace Scribbler.Forms
         private RibbonPageGroup smartEditTrialGroup;
         private DevExpress.XtraRichEdit.RichEditBarController richEditBarController1;
         private DevExpress.XtraRichEdit.UI.ShowLineSpacingFormItem showLineSpacingFormItem1;
+        private DevExpress.XtraRichEdit.UI.CheckSpellingItem checkSpellingItem1;
         private DevExpress.XtraSpellChecker.SpellChecker spellChecker1;
         private DevExpress.XtraSpellChecker.SpellChecker spellCheckerNotes;
         private DevExpress.XtraSpellChecker.SharedDictionaryStorage sharedDictionaryStorage;
@@ -603,7 +604,7 @@ namespace Scribbler.Forms
         private BarButtonItem nounsCheckBtn, acronymsCheckBtn, profanityCheckBtn, foreignCheckBtn, senStartCheckBtn, senLengthCheckBtn, punctuationCheckBtn;
         private BarButtonItem smartEditSceneBtn, smartEditFolderBtn, smartEditDocumentBtn, smartEditPreviousResultBtn, smartEditNextResultBtn, smartEditExclusionBtn;
         private BarButtonItem monitoredListsBtn, exclusionsBtn, smartEditOptionsBtn, smartEditLicenseBtn, smartEditBuyBtn, aboutSmartEditBtn, whatIsSmartEditBtn, smartEditKbBtn;
-        private BarButtonItem kbSmartEdit1Btn, kbSmartEdit2Btn, kbSmartEdit3Btn, kbSmartEdit4Btn, smartEditInstallBtn, trialLicenseBtn, trialBuyBtn, trialAboutBtn, trialWhatIsBtn;
+        private BarButtonItem kbSmartEdit1Btn, kbSmartEdit2Btn, kbSmartEdit3Btn, kbSmartEdit4Btn, smartEditInstallBtn;
         private BarButtonItem closeTabMenu, closeAllbutThisMenu, closeAllToRightMenu, closeAllToLeftMenu;
         private PanelControl panelControlLeft, panelControlRight, panelControl9;
         private SplitterControl splitterControl1, splitterControl2;

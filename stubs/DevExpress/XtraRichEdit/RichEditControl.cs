@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -39,7 +40,9 @@ namespace DevExpress.XtraRichEdit
         private readonly Panel _page = new Panel { BackColor = Color.White };
         private readonly Timer _spellTimer = new Timer { Interval = 400 };
         private RichEditViewType _viewType = RichEditViewType.PrintLayout;
-        private bool _marking, _marked;
+        private readonly List<int[]> _marks = new List<int[]>();
+        private string _lastText = "";
+        private bool _marking;
         private float _zoom = 1f;
         private int _checkedLength;
         private static readonly FieldInfo DocField = typeof(TextBoxBase).GetField("document", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -51,9 +54,9 @@ namespace DevExpress.XtraRichEdit
             Controls.Add(_page);
             BackColor = Color.FromArgb(200, 200, 200);
             Document = new Document(Box) { GetRtf = CleanRtf };
-            Document.SetRtf = rtf => { Box.Rtf = ScaleFonts(rtf, _zoom); DocumentFiles.TrimLastPar(Box); CheckSpelling(); };
+            Document.SetRtf = rtf => { Box.Rtf = ScaleFonts(rtf, _zoom); DocumentFiles.TrimLastPar(Box); _marks.Clear(); CheckSpelling(); };
             ActiveView = new RichEditView(this);
-            Box.TextChanged += (s, e) => { if (!_marking) { ContentChanged?.Invoke(this, e); _spellTimer.Stop(); _spellTimer.Start(); } };
+            Box.TextChanged += (s, e) => { TrackEdit(); if (!_marking) { ContentChanged?.Invoke(this, e); _spellTimer.Stop(); _spellTimer.Start(); } };
             Box.ModifiedChanged += (s, e) => { if (!_marking) ModifiedChanged?.Invoke(this, e); };
             Box.KeyDown += (s, e) => OnKeyDown(e);
             Box.KeyUp += (s, e) => OnKeyUp(e);
@@ -62,7 +65,6 @@ namespace DevExpress.XtraRichEdit
             Box.MouseUp += (s, e) => OnMouseUp(e);
             Box.MouseClick += (s, e) => OnMouseClick(e);
             Box.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
-            Box.MouseWheel += (s, e) => OnMouseWheel(e);
             Box.MouseUp += SpellMenu;
             _spellTimer.Tick += (s, e) => { _spellTimer.Stop(); CheckTyping(); };
             SpellChecker.Changed += SpellingChanged;
@@ -109,6 +111,8 @@ namespace DevExpress.XtraRichEdit
 
         protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); Box.Focus(); }
 
+        protected override void OnFontChanged(EventArgs e) { base.OnFontChanged(e); Box.Font = new Font(Font.FontFamily, Font.Size * _zoom, Font.Style); }
+
         protected override void OnLayout(LayoutEventArgs levent) { base.OnLayout(levent); LayoutPage(); }
 
         internal void LayoutPage()
@@ -136,11 +140,13 @@ namespace DevExpress.XtraRichEdit
                 bool modified = Box.Modified;
                 _zoom = value;
                 _marking = true;
+                OnFontChanged(EventArgs.Empty);
                 Box.Rtf = ScaleFonts(rtf, _zoom);
                 DocumentFiles.TrimLastPar(Box);
                 Box.Select(start, length);
                 Box.Modified = modified;
-                _marking = _marked = false;
+                _marking = false;
+                _marks.Clear();
                 CheckSpelling();
                 LayoutPage();
             }
@@ -184,10 +190,35 @@ namespace DevExpress.XtraRichEdit
             doc?.GetType().GetMethod(suspend ? "SuspendRecalc" : "ResumeRecalc", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(doc, suspend ? null : new object[] { true });
         }
 
+        private void TrackEdit()
+        {
+            string t = Box.Text, o = _lastText;
+            int p = 0, s = 0, max = Math.Min(t.Length, o.Length);
+            while (p < max && t[p] == o[p])
+                p++;
+            while (s < max - p && t[t.Length - 1 - s] == o[o.Length - 1 - s])
+                s++;
+            int removed = o.Length - p - s, inserted = t.Length - p - s;
+            foreach (var m in _marks)
+            {
+                int a = m[0], b = m[0] + m[1];
+                if (b < p || (b == p && inserted == 0))
+                    continue;
+                if (a >= p + removed)
+                    m[0] += inserted - removed;
+                else
+                {
+                    m[0] = Math.Min(a, p);
+                    m[1] = Math.Max(0, Math.Max(b + inserted - removed, p + inserted) - m[0]);
+                }
+            }
+            _lastText = t;
+        }
+
         private void CheckSpelling(int from, int to)
         {
             bool check = SpellChecker != null && SpellChecker.SpellCheckMode == SpellCheckMode.AsYouType;
-            if (!check && !_marked)
+            if (!check && _marks.Count == 0)
                 return;
             _marking = true;
             int start = Box.SelectionStart, length = Box.SelectionLength;
@@ -196,29 +227,32 @@ namespace DevExpress.XtraRichEdit
             {
                 string text = Box.Text;
                 to = Math.Min(to, text.Length);
-                int pos = from = Math.Min(from, to);
-                var errors = check ? SpellChecker.Check(text.Substring(from, to - from)) : new List<Tuple<int, int>>();
+                from = Math.Min(from, to);
+                var errors = new HashSet<Tuple<int, int>>(check ? SpellChecker.Check(text.Substring(from, to - from)).Select(e => Tuple.Create(from + e.Item1, e.Item2)) : new Tuple<int, int>[0]);
                 var changes = new List<Tuple<int, int, Color>>();
-                foreach (var err in errors)
+                for (int i = _marks.Count - 1; i >= 0; i--)
                 {
-                    FindMarks(text, pos, from + err.Item1 - pos, changes);
-                    Box.Select(from + err.Item1, err.Item2);
-                    if (Box.SelectionColor.ToArgb() != MarkColor.ToArgb())
-                        changes.Add(Tuple.Create(from + err.Item1, err.Item2, MarkColor));
-                    pos = from + err.Item1 + err.Item2;
+                    int[] m = _marks[i];
+                    if (m[0] + m[1] < from || m[0] > to || errors.Remove(Tuple.Create(m[0], m[1])))
+                        continue;
+                    changes.Add(Tuple.Create(m[0], Math.Min(m[1], text.Length - m[0]), Box.ForeColor));
+                    _marks.RemoveAt(i);
                 }
-                FindMarks(text, pos, to - pos, changes);
+                foreach (var e in errors)
+                {
+                    changes.Add(Tuple.Create(e.Item1, e.Item2, MarkColor));
+                    _marks.Add(new[] { e.Item1, e.Item2 });
+                }
                 if (changes.Count > 0)
                 {
                     Recalc(true);
-                    foreach (var c in changes)
+                    foreach (var c in changes.Where(c => c.Item2 > 0))
                     {
                         Box.Select(c.Item1, c.Item2);
                         Box.SelectionColor = c.Item3;
                     }
                     Recalc(false);
                 }
-                _marked = errors.Count > 0 || (_marked && to - from < text.Length);
                 _checkedLength = text.Length;
             }
             finally
@@ -226,28 +260,6 @@ namespace DevExpress.XtraRichEdit
                 Box.Select(start, length);
                 Box.Modified = modified;
                 _marking = false;
-            }
-        }
-
-        private void FindMarks(string text, int start, int length, List<Tuple<int, int, Color>> changes)
-        {
-            if (length <= 0)
-                return;
-            int line = text.IndexOf('\n', start, length);
-            if (line >= 0)
-            {
-                FindMarks(text, start, line - start, changes);
-                FindMarks(text, line + 1, start + length - line - 1, changes);
-                return;
-            }
-            Box.Select(start, length);
-            var color = Box.SelectionColor;
-            if (color.ToArgb() == MarkColor.ToArgb())
-                changes.Add(Tuple.Create(start, length, Box.ForeColor));
-            else if (color.IsEmpty && length > 1)
-            {
-                FindMarks(text, start, length / 2, changes);
-                FindMarks(text, start + length / 2, length - length / 2, changes);
             }
         }
 
@@ -274,51 +286,46 @@ namespace DevExpress.XtraRichEdit
 
         public void ShowSearchForm()
         {
-            var form = new Form { Text = "Find", FormBorderStyle = FormBorderStyle.FixedToolWindow, ClientSize = new Size(330, 90), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false };
+            var form = new Form { Text = "Find", FormBorderStyle = FormBorderStyle.FixedToolWindow, ClientSize = new Size(330, 70), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false };
             var find = new TextBox { Location = new Point(10, 10), Width = 220, Text = Box.SelectedText };
             var next = new Button { Text = "Find Next", Location = new Point(240, 8), Width = 80 };
             var matchCase = new CheckBox { Text = "Match case", Location = new Point(10, 40), AutoSize = true };
             var whole = new CheckBox { Text = "Whole word", Location = new Point(120, 40), AutoSize = true };
-            var found = new Label { Location = new Point(10, 66), AutoSize = true };
             next.Click += (s, e) =>
             {
                 var options = (matchCase.Checked ? SearchOptions.CaseSensitive : SearchOptions.None) | (whole.Checked ? SearchOptions.WholeWord : SearchOptions.None);
                 int from = Box.SelectionStart + Box.SelectionLength;
                 var search = Document.StartSearch(find.Text, options, SearchDirection.Forward, Document.CreateRange(from, Box.TextLength - from));
-                bool hit = search.FindNext();
-                if (!hit)
+                if (!search.FindNext())
                 {
                     search = Document.StartSearch(find.Text, options, SearchDirection.Forward, Document.Range);
-                    hit = search.FindNext();
+                    search.FindNext();
                 }
-                found.Text = hit ? "" : "The search item was not found.";
-                if (hit)
+                form.Text = search.CurrentResult == null ? "Find: not found" : "Find";
+                if (search.CurrentResult != null)
                 {
                     Document.Selection = search.CurrentResult;
                     Box.ScrollToCaret();
                 }
             };
             form.AcceptButton = next;
-            form.Controls.AddRange(new Control[] { find, next, matchCase, whole, found });
+            form.Controls.AddRange(new Control[] { find, next, matchCase, whole });
             form.Show(FindForm());
         }
 
         public void ShowPrintDialog()
         {
             using (var doc = new PrintDocument())
-            using (var dialog = new PrintDialog { Document = doc, UseEXDialog = true })
+            using (var dialog = new PrintDialog { Document = doc })
             {
                 string rest = Box.Text;
                 doc.BeginPrint += (s, e) => rest = Box.Text;
                 doc.PrintPage += (s, e) =>
                 {
-                    using (var font = new Font(Box.Font.FontFamily, Box.Font.Size))
-                    {
-                        e.Graphics.MeasureString(rest, font, e.MarginBounds.Size, StringFormat.GenericTypographic, out int chars, out int lines);
-                        e.Graphics.DrawString(rest.Substring(0, chars = Math.Max(1, chars)), font, Brushes.Black, e.MarginBounds, StringFormat.GenericTypographic);
-                        rest = rest.Substring(chars);
-                        e.HasMorePages = rest.Length > 0;
-                    }
+                    e.Graphics.MeasureString(rest, Font, e.MarginBounds.Size, StringFormat.GenericTypographic, out int chars, out int lines);
+                    e.Graphics.DrawString(rest.Substring(0, chars = Math.Max(1, chars)), Font, Brushes.Black, e.MarginBounds, StringFormat.GenericTypographic);
+                    rest = rest.Substring(chars);
+                    e.HasMorePages = rest.Length > 0;
                 };
                 if (dialog.ShowDialog(FindForm()) == DialogResult.OK)
                     doc.Print();

@@ -95,7 +95,7 @@ namespace DevExpress.XtraRichEdit
                 case DocumentFormat.Doc:
                     var bytes = File.ReadAllBytes(fileName);
                     if (bytes.Length >= 4 && bytes[0] == 0xD0 && bytes[1] == 0xCF && bytes[2] == 0x11 && bytes[3] == 0xE0)
-                        throw new NotSupportedException(Path.GetFileName(fileName) + " is a Word 97-2003 binary document, which cannot be read. Save it as .docx or .rtf in Word and import that file.");
+                        throw new NotSupportedException(Path.GetFileName(fileName) + " is a Word 97-2003 binary file, which cannot be read: save it as .docx or .rtf and import that.");
                     var rtf = Encoding.Default.GetString(bytes);
                     if (rtf.TrimStart().StartsWith(@"{\rtf"))
                         doc.SetRtf(rtf);

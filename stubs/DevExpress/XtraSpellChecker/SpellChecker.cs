@@ -74,8 +74,6 @@ namespace DevExpress.XtraSpellChecker
     {
         protected override void InsertItem(int index, SpellCheckerDictionaryBase item) { base.InsertItem(index, item); SpellChecker.RaiseChanged(); }
 
-        protected override void RemoveItem(int index) { base.RemoveItem(index); SpellChecker.RaiseChanged(); }
-
         protected override void ClearItems() { base.ClearItems(); SpellChecker.RaiseChanged(); }
     }
 

@@ -59,10 +59,8 @@ namespace DevExpress.XtraSpellChecker.Forms
             panel2.Controls.Add(new Label { Text = "Language", Location = new Point(10, 8), AutoSize = true, Font = new Font(Font, FontStyle.Bold) });
             panel2.Controls.Add(cbLanguage);
 
-            var edit = new Button { Text = "Edit...", Location = new Point(20, 32), Width = 90, Enabled = checker.CustomDictionary != null };
-            edit.Click += (s, e) => EditCustomDictionary(checker.CustomDictionary);
             panel3.Controls.Add(new Label { Text = "Custom dictionary", Location = new Point(10, 8), AutoSize = true, Font = new Font(Font, FontStyle.Bold) });
-            panel3.Controls.Add(edit);
+            panel3.Controls.Add(new Label { Text = checker.CustomDictionary == null ? "None loaded." : Path.GetFileName(checker.CustomDictionary.DictionaryPath), Location = new Point(20, 32), AutoSize = true });
 
             inner.Controls.AddRange(new Control[] { panel, panel2, panel3 });
             options.Controls.Add(inner);
@@ -90,23 +88,6 @@ namespace DevExpress.XtraSpellChecker.Forms
             o.IgnoreUri = Value(chkWebSites);
             if (cbLanguage.SelectedIndex >= 0 && _cultures[cbLanguage.SelectedIndex].Name != _checker.Culture.Name)
                 _checker.Culture = _cultures[cbLanguage.SelectedIndex];
-        }
-
-        private void EditCustomDictionary(SpellCheckerCustomDictionary dictionary)
-        {
-            using (var form = new Form { Text = "Custom Dictionary", ClientSize = new Size(300, 360), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false, MinimizeBox = false })
-            {
-                var words = new TextBox { Multiline = true, ScrollBars = ScrollBars.Vertical, Location = new Point(10, 10), Size = new Size(280, 300), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
-                words.Text = File.Exists(dictionary.DictionaryPath) ? File.ReadAllText(dictionary.DictionaryPath) : "";
-                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(215, 322), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
-                form.Controls.AddRange(new Control[] { words, ok });
-                if (form.ShowDialog(this) == DialogResult.OK)
-                {
-                    File.WriteAllLines(dictionary.DictionaryPath, words.Lines.Select(w => w.Trim()).Where(w => w.Length > 0));
-                    dictionary.Load();
-                    SpellChecker.RaiseChanged();
-                }
-            }
         }
     }
 }

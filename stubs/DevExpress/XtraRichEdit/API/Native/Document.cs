@@ -18,8 +18,6 @@ namespace DevExpress.XtraRichEdit.API.Native
         public DocumentPosition(int pos) { _pos = pos; }
 
         public int ToInt() => _pos;
-
-        public override string ToString() => _pos.ToString();
     }
 
     public partial class DocumentRange
@@ -141,7 +139,7 @@ namespace DevExpress.XtraRichEdit.API.Native
         }
 
         public ISearchResult StartSearch(string text, SearchOptions options, SearchDirection direction, DocumentRange range)
-            => new SearchResult(Box.Text, text, options, direction, CreateRange(range.Start.ToInt(), range.Length));
+            => new SearchResult(Box.Text, text ?? "", options, direction, CreateRange(range.Start.ToInt(), range.Length));
 
         public void BeginUpdate() => Box.SuspendLayout();
 
@@ -150,46 +148,35 @@ namespace DevExpress.XtraRichEdit.API.Native
 
     internal class SearchResult : ISearchResult
     {
-        private readonly string _text, _find;
-        private readonly SearchOptions _options;
-        private readonly bool _back;
-        private readonly int _start, _end;
-        private int _next;
+        private readonly Queue<int> _hits;
+        private readonly int _length;
 
         internal SearchResult(string text, string find, SearchOptions options, SearchDirection direction, DocumentRange range)
         {
-            _text = text;
-            _find = find ?? "";
-            _options = options;
-            _back = direction == SearchDirection.Backward;
-            _start = range.Start.ToInt();
-            _end = range.End.ToInt();
-            _next = _back ? _end - _find.Length : _start;
+            _length = find.Length;
+            var cmp = options.HasFlag(SearchOptions.CaseSensitive) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            var hits = new List<int>();
+            int end = range.End.ToInt();
+            for (int at = range.Start.ToInt(); _length > 0 && (at = text.IndexOf(find, at, end - at, cmp)) >= 0; at++)
+            {
+                if (options.HasFlag(SearchOptions.WholeWord) && (IsWordChar(text, at - 1) || IsWordChar(text, at + _length)))
+                    continue;
+                hits.Add(at);
+                at += _length - 1;
+            }
+            if (direction == SearchDirection.Backward)
+                hits.Reverse();
+            _hits = new Queue<int>(hits);
         }
 
         public DocumentRange CurrentResult { get; private set; }
 
         public bool FindNext()
         {
-            CurrentResult = null;
-            var cmp = _options.HasFlag(SearchOptions.CaseSensitive) ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            while (_find.Length > 0 && _next >= _start && _next + _find.Length <= _end)
-            {
-                int at = _back ? _text.LastIndexOf(_find, _next + _find.Length - 1, _next + _find.Length - _start, cmp)
-                               : _text.IndexOf(_find, _next, _end - _next, cmp);
-                if (at < 0)
-                    break;
-                _next = _back ? at - 1 : at + 1;
-                if (_options.HasFlag(SearchOptions.WholeWord) && (IsWordChar(at - 1) || IsWordChar(at + _find.Length)))
-                    continue;
-                _next = _back ? at - _find.Length : at + _find.Length;
-                CurrentResult = new DocumentRange(at, _find.Length);
-                return true;
-            }
-            _next = -1;
-            return false;
+            CurrentResult = _hits.Count > 0 ? new DocumentRange(_hits.Dequeue(), _length) : null;
+            return CurrentResult != null;
         }
 
-        private bool IsWordChar(int i) => i >= 0 && i < _text.Length && (char.IsLetterOrDigit(_text[i]) || _text[i] == '_');
+        private static bool IsWordChar(string text, int i) => i >= 0 && i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_');
     }
 }
