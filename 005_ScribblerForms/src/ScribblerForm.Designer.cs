@@ -50,7 +50,7 @@ namespace Scribbler.Forms
             this.xtraTabPageNotes = new XtraTabPage { Text = "Notes" };
             this.SmartEdit = new XtraTabPage { Text = "SmartEdit" };
             this.tabPageStats = new XtraTabPage { Text = "Daily statistics" };
-            this.xtraTabStartPage = new XtraTabPage { Text = "Start" };
+            this.xtraTabStartPage = new XtraTabPage { Text = "Start", PageVisible = false };
             this.notesUserControl = new XtraUserControl();
             this.panelControl9 = new PanelControl();
             this.pictureEdit1 = new PictureEdit();
@@ -487,25 +487,25 @@ namespace Scribbler.Forms
 
             this.treeListColumn22 = new TreeListColumn { Caption = "Paragraph", FieldName = "Position", VisibleIndex = -1, Width = 70 };
             this.treeListColumn23 = new TreeListColumn { Caption = "Paragraph", FieldName = "Position", VisibleIndex = -1, Width = 70 };
-            this.tabPageWords = this.ResultsPage("Repeated words", this.gridView10 = new GridView(), this.treeListWordsResults = new TreeList(), this.WordFocusedRowChanged, extra: this.treeListColumn22);
-            this.tabPagePhrases = this.ResultsPage("Repeated phrases", this.gridView2 = new GridView(), this.treeListPhrasesResults = new TreeList(), this.PhrasesFocusedRowChanged, extra: this.treeListColumn23);
-            this.tabPageAdverbs = this.ResultsPage("Adverbs", this.gridView3 = new GridView(), this.treeListAdverbs = new TreeList(), this.AdverbsFocusedRowChanged);
-            this.tabPageMonitored = this.ResultsPage("Monitored words", this.gridView4 = new GridView(), this.treeListMonitored = new TreeList(), this.MonitoredFocusedRowChanged);
-            this.tabPageRedundancies = this.ResultsPage("Redundancies", this.gridView20 = new GridView(), this.treeListRedundancies = new TreeList(), this.RedundanciesFocusedRowChanged);
-            this.tabPagePunctuation = this.ResultsPage("Punctuation", this.gridView9 = new GridView(), this.treeListPunctuation = new TreeList(), this.PunctuationFocusedRowChanged, "Description", "TheSentence", this.SmartEditTreePunctuationDoubleCLick);
-            this.tabPageMisused = this.ResultsPage("Misused words", this.gridView7 = new GridView(), this.treeListMisused = new TreeList(), this.MisusedFocusedRowChanged);
-            this.tabPageCliches = this.ResultsPage("Clichés", this.gridView19 = new GridView(), this.treeListCliches = new TreeList(), this.ClichesFocusedRowChanged);
-            this.tabPageSenStart = this.ResultsPage("Sentence starts", this.gridView14 = new GridView(), this.treeListSenStart = new TreeList(), this.SenStartFocusedRowChanged);
-            this.tabPageSenLength = this.ResultsPage("Sentence lengths", this.gridView8 = new GridView(), this.treeListSentenceLength = new TreeList(), this.SenLenFocusedRowChanged, "Length", "TheSentence", this.SmartEditTreeSentenceDoubleClick);
-            this.tabPageTags = this.ResultsPage("Dialogue tags", this.gridView12 = new GridView(), this.treeListTags = new TreeList(), this.TagsFocusedRowChanged);
-            this.tabPageNouns = this.ResultsPage("Proper nouns", this.gridView15 = new GridView(), this.treeListNouns = new TreeList(), this.ProperNounsFocusedRowChanged);
-            this.tabPageAcronyms = this.ResultsPage("Acronyms", this.gridView17 = new GridView(), this.treeListAcronyms = new TreeList(), this.AcronymsFocusedRowChanged);
-            this.tabPageProfanity = this.ResultsPage("Profanity", this.gridView6 = new GridView(), this.treeListProfanity = new TreeList(), this.ProfanityFocusedRowChanged);
-            this.tabPageForeign = this.ResultsPage("Foreign words", this.gridView5 = new GridView(), this.treeListForeign = new TreeList(), this.ForeignFocusedRowChanged);
+            this.ResultsPage("Repeated words", this.gridView10 = new GridView(), this.treeListWordsResults = new TreeList(), this.WordFocusedRowChanged, extra: this.treeListColumn22);
+            this.ResultsPage("Repeated phrases", this.gridView2 = new GridView(), this.treeListPhrasesResults = new TreeList(), this.PhrasesFocusedRowChanged, extra: this.treeListColumn23);
+            this.ResultsPage("Adverbs", this.gridView3 = new GridView(), this.treeListAdverbs = new TreeList(), this.AdverbsFocusedRowChanged);
+            this.ResultsPage("Monitored words", this.gridView4 = new GridView(), this.treeListMonitored = new TreeList(), this.MonitoredFocusedRowChanged);
+            this.ResultsPage("Redundancies", this.gridView20 = new GridView(), this.treeListRedundancies = new TreeList(), this.RedundanciesFocusedRowChanged);
+            this.ResultsPage("Punctuation", this.gridView9 = new GridView(), this.treeListPunctuation = new TreeList(), this.PunctuationFocusedRowChanged, "Description", "TheSentence", this.SmartEditTreePunctuationDoubleCLick);
+            this.ResultsPage("Misused words", this.gridView7 = new GridView(), this.treeListMisused = new TreeList(), this.MisusedFocusedRowChanged);
+            this.ResultsPage("Clichés", this.gridView19 = new GridView(), this.treeListCliches = new TreeList(), this.ClichesFocusedRowChanged);
+            this.ResultsPage("Sentence starts", this.gridView14 = new GridView(), this.treeListSenStart = new TreeList(), this.SenStartFocusedRowChanged);
+            this.ResultsPage("Sentence lengths", this.gridView8 = new GridView(), this.treeListSentenceLength = new TreeList(), this.SenLenFocusedRowChanged, "Length", "TheSentence", this.SmartEditTreeSentenceDoubleClick);
+            this.ResultsPage("Dialogue tags", this.gridView12 = new GridView(), this.treeListTags = new TreeList(), this.TagsFocusedRowChanged);
+            this.ResultsPage("Proper nouns", this.gridView15 = new GridView(), this.treeListNouns = new TreeList(), this.ProperNounsFocusedRowChanged);
+            this.ResultsPage("Acronyms", this.gridView17 = new GridView(), this.treeListAcronyms = new TreeList(), this.AcronymsFocusedRowChanged);
+            this.ResultsPage("Profanity", this.gridView6 = new GridView(), this.treeListProfanity = new TreeList(), this.ProfanityFocusedRowChanged);
+            this.ResultsPage("Foreign words", this.gridView5 = new GridView(), this.treeListForeign = new TreeList(), this.ForeignFocusedRowChanged);
             this.TopAndFill(this.SmartEdit, 34, this.xtraTabControlResults, this.comboBoxResults, this.previousResultsButton, this.nextResultsButton, this.refreshResultsButton);
         }
 
-        private XtraTabPage ResultsPage(string text, GridView view, TreeList tree, DevExpress.XtraGrid.Views.Base.FocusedRowChangedEventHandler rowChanged,
+        private void ResultsPage(string text, GridView view, TreeList tree, DevExpress.XtraGrid.Views.Base.FocusedRowChangedEventHandler rowChanged,
             string gridField = "Word1", string treeField = "Text", System.EventHandler doubleClick = null, TreeListColumn extra = null)
         {
             var grid = new GridControl { MainView = view, Dock = DockStyle.Fill };
@@ -533,7 +533,6 @@ namespace Scribbler.Forms
             var page = new XtraTabPage { Text = text };
             page.Controls.Add(split);
             this.xtraTabControlResults.TabPages.Add(page);
-            return page;
         }
 
         private void BuildStartPage()
@@ -610,8 +609,6 @@ namespace Scribbler.Forms
         private SplitterControl splitterControl1, splitterControl2;
         private XtraTabControl xtraTabControlLeft, xtraTabControlRight, xtraTabControlWordProcessor, xtraTabControlResults;
         private XtraTabPage xtraTabPage1, xtraTabPage5, xtraTabPageResearch, xtraTabPageSearch, xtraTabPageNotes, SmartEdit, tabPageStats, xtraTabStartPage;
-        private XtraTabPage tabPageWords, tabPagePhrases, tabPageAdverbs, tabPageMonitored, tabPageRedundancies, tabPagePunctuation, tabPageMisused, tabPageCliches;
-        private XtraTabPage tabPageSenStart, tabPageSenLength, tabPageTags, tabPageNouns, tabPageAcronyms, tabPageProfanity, tabPageForeign;
         private XtraUserControl notesUserControl;
         private PictureEdit pictureEdit1, pictureEdit2, pictureEdit3;
         private LabelControl labelControl4, labelControl6, recentLabel;

@@ -47,6 +47,8 @@ namespace Scribbler.Forms
 
         internal IBookService BookService => _bookService;
 
+        internal void RedrawRecentList() => RedrawRecentStartPageList();
+
         private EngineSettings Settings { get; set; }
 
         private ScanObject LocalObject { get; set; }

@@ -159,7 +159,13 @@ namespace Scribbler.Code
                 return;
             }
             _pages.Remove(page);
+            var selected = _tabControl.SelectedTabPage;
+            _tabControl.SelectedTabPage = _tabControl.TabPages.FirstOrDefault(p => p != page.TabPage && p.PageVisible);
             _tabControl.TabPages.Remove(page.TabPage);
+            if (selected != page.TabPage)
+            {
+                _tabControl.SelectedTabPage = selected;
+            }
             if (ActivePage == page)
             {
                 ActivePage = GetPage(_tabControl.SelectedTabPage);

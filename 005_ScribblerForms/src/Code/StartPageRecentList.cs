@@ -33,6 +33,7 @@ namespace Scribbler.Code
         public StartPageRecentList(ScribblerForm form)
         {
             _form = form;
+            form.Shown += (s, e) => form.RedrawRecentList();
         }
 
         public List<RecentItem> RecentItems { get; } = new List<RecentItem>();

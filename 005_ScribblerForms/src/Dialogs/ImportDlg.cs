@@ -63,7 +63,7 @@ namespace Scribbler.Forms
         {
             var item = AddFolder(Path.GetFileName(folder.TrimEnd(Path.DirectorySeparatorChar)), parentId, position);
             var i = 0;
-            foreach (var sub in Directory.GetDirectories(folder).OrderBy(d => d))
+            foreach (var sub in Directory.GetDirectories(folder).Where(d => !Path.GetFileName(d).StartsWith(".")).OrderBy(d => d))
             {
                 ImportFolder(sub, item.ID, i++);
             }
