@@ -127,6 +127,12 @@ namespace Scribbler.Forms
             EnableNextPrevious();
         }
 
+        private static System.Collections.IList ResultsFor(ScanObject scan, SmartEditScans type)
+        {
+            return (System.Collections.IList)scan.DocScanner.GetDataList(type) ?? (type == SmartEditScans.Punctuation
+                ? (System.Collections.IList)scan.PuncValidator.PunctuationResultsList : scan.DocScanner.SentenceLengths);
+        }
+
         private void OpenResultsPage()
         {
             var grid = Find<GridControl>(ActiveResultsPage);
@@ -136,8 +142,7 @@ namespace Scribbler.Forms
             }
             if (LocalObject != null)
             {
-                grid.DataSource = ActiveResults == SmartEditScans.Punctuation ? LocalObject.PuncValidator.PunctuationResultsList
-                    : ActiveResults == SmartEditScans.SentenceLength ? (object)LocalObject.DocScanner.SentenceLengths : LocalObject.DocScanner.GetDataList(ActiveResults);
+                grid.DataSource = ResultsFor(LocalObject, ActiveResults);
             }
             SetVisibleResultsTab(ActiveResultsPage);
         }
@@ -190,13 +195,8 @@ namespace Scribbler.Forms
                 Cursor.Current = Cursors.Default;
             }
             LocalObject = scan;
-            ActiveResults = types.FirstOrDefault(t => (scan.DocScanner.GetDataList(t)?.Count ?? 0) > 0
-                || (t == SmartEditScans.Punctuation && scan.PuncValidator.PunctuationResultsList.Count > 0)
-                || (t == SmartEditScans.SentenceLength && scan.DocScanner.SentenceLengths.Count > 0));
-            if (ActiveResults == SmartEditScans.None)
-            {
-                ActiveResults = types[0];
-            }
+            ActiveResults = types.FirstOrDefault(t => ResultsFor(scan, t).Count > 0);
+            ActiveResults = ActiveResults == SmartEditScans.None ? types[0] : ActiveResults;
             ShowSmartEditSection(true);
             SetComboResult();
             OpenResultsPage();

@@ -57,6 +57,8 @@ namespace Scribbler.Tests
             Assert.Equal("It ended. Then ", Type("It ended. then", ' '));
             Assert.Equal("Line\nNext,", Type("Line\nnext", ','));
             Assert.Equal("It was the ", Type("It was the", ' '));
+            Assert.Equal("Yes. “He ", Type("Yes. “he", ' '));
+            Assert.Equal("\"Wait...\" he ", Type("\"Wait...\" he", ' '));
             WordProcessorHelper.CapitaliseFirstLetter = false;
             Assert.Equal("the ", Type("the", ' '));
         }

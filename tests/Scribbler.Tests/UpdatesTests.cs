@@ -1,4 +1,7 @@
-using Atomic.Api;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
 using Scribbler.ApiCalls;
 using Xunit;
 
@@ -9,12 +12,16 @@ namespace Scribbler.Tests
         [Fact]
         public void CheckForUpdatesAnswersFromTheStandInAndNullWhenItIsStopped()
         {
-            ConstantValues.AtomicSribblerCurrentVersion = "4.4";
-            var listener = VendorApi.Program.Start(5081);
-            var answer = new Updates().CheckForUpdates();
-            listener.Close();
-
-            Assert.Equal("4.4", answer.LatestVersion);
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorApi.exe");
+            using (var service = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --port 5081 --scribbler 4.4") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                service.StandardOutput.ReadLine();
+                var answer = new Updates().CheckForUpdates();
+                service.Kill();
+                service.WaitForExit();
+                Assert.Equal("4.4", answer.LatestVersion);
+            }
+            Thread.Sleep(200);
             Assert.Null(new Updates().CheckForUpdates());
         }
     }

@@ -85,24 +85,29 @@ namespace Scribbler.Code
         public void SetMainForm(ScribblerForm form)
         {
             _form = form;
-            RichEdit.ContentChanged += (s, e) => form.textChangeEvent();
+            Attach(form, RichEdit, PageItemDetails, this);
             RichEdit.MouseDown += (s, e) => form.RichEditMouseDown();
-            RichEdit.KeyDown += (s, e) =>
+        }
+
+        public static void Attach(ScribblerForm form, RichEditControl richEdit, TreeItemViewModel item, DocumentPage page)
+        {
+            richEdit.ContentChanged += (s, e) => form.textChangeEvent();
+            richEdit.KeyDown += (s, e) =>
             {
                 if (e.Control && e.KeyCode == Keys.F)
                 {
-                    new SearchTextForm(RichEdit).Show(form);
+                    new SearchTextForm(richEdit).Show(form);
                     e.Handled = true;
                 }
             };
-            RichEdit.Enter += (s, e) =>
+            richEdit.Enter += (s, e) =>
             {
                 if (WordProcessorHelper.RichEditBarController != null)
                 {
-                    WordProcessorHelper.RichEditBarController.RichEditControl = RichEdit;
+                    WordProcessorHelper.RichEditBarController.RichEditControl = richEdit;
                 }
-                form.SwitchRibbon(SwitchRibbonAction.WordProcessor, this);
-                form.MakeMeActive(PageItemDetails);
+                form.SwitchRibbon(SwitchRibbonAction.WordProcessor, page);
+                form.MakeMeActive(item);
             };
         }
 
@@ -197,10 +202,6 @@ namespace Scribbler.Code
         public void SetActivePage(XtraTabPage tabPage)
         {
             ActivePage = GetPage(tabPage);
-            if (ActivePage != null && WordProcessorHelper.RichEditBarController != null)
-            {
-                WordProcessorHelper.RichEditBarController.RichEditControl = ActivePage.RichEdit;
-            }
         }
 
         public void SetActiveItem(int itemId)

@@ -122,7 +122,7 @@ namespace Scribbler.Code
             }
             if (CapitaliseFirstLetter && char.IsLower(result[0]))
             {
-                var start = before.Substring(0, match.Index).TrimEnd(' ', '\t', '"', '“', '‘', '\'', '(');
+                var start = Regex.Replace(before.Substring(0, match.Index), @"(^|[\s.!?])[""“‘'(]+$", "$1").TrimEnd(' ', '\t');
                 if (start.Length == 0 || ".!?\n\r".IndexOf(start[start.Length - 1]) >= 0)
                 {
                     result = char.ToUpper(result[0]) + result.Substring(1);

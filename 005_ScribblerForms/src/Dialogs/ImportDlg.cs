@@ -105,9 +105,7 @@ namespace Scribbler.Forms
             var source = file;
             if (!GeneralHelper.FileIsDocument(file))
             {
-                var temp = Path.Combine(Path.GetTempPath(), "AtomicImport");
-                Directory.CreateDirectory(temp);
-                source = Path.Combine(temp, GeneralHelper.MakeValidFileName(title) + AtomicConst.FileRtf);
+                source = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(file) + AtomicConst.FileRtf);
                 File.Copy(file, source, true);
             }
             var item = _bookService.ImportDocument(ItemSection.Book, source, parentId);

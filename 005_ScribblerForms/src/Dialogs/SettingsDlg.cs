@@ -19,7 +19,6 @@ namespace Scribbler.Forms
         private ComboBoxEdit fontCombo, fontSizeCombo, notesFontCombo, notesFontSizeCombo;
         private CheckEdit smartQuotesCheck, emDashesCheck, ellipsesCheck, darkThemeCheck, singleClickCheck, dailyCountCheck, autoBackupCheck, checkUpdatesCheck;
         private TextEdit backupFolderEdit;
-        private LabelControl lastCheckedLabel;
 
         public SettingsDlg(AppSettings settings, int page)
         {
@@ -39,7 +38,6 @@ namespace Scribbler.Forms
             autoBackupCheck.Checked = settings.AutoBackup;
             backupFolderEdit.Text = settings.AutoBackupLocation;
             checkUpdatesCheck.Checked = settings.CheckForUpdates;
-            lastCheckedLabel.Text = $"Last checked: {settings.LastUpdatedDate}";
         }
 
         public bool CheckForUpdatesNow { get; private set; }
@@ -129,7 +127,6 @@ namespace Scribbler.Forms
             this.autoBackupCheck = new CheckEdit { Text = "Back up the project automatically when it closes", AutoSize = true };
             this.backupFolderEdit = new TextEdit { Width = 310 };
             this.checkUpdatesCheck = new CheckEdit { Text = "Check for updates when Atomic Scribbler starts", AutoSize = true };
-            this.lastCheckedLabel = new LabelControl();
             this.SuspendLayout();
             this.Page("General", new LabelControl { Text = "Scene font:" }, 16, 19, this.fontCombo, 110, 16, this.fontSizeCombo, 320, 16,
                 new LabelControl { Text = "Note font:" }, 16, 49, this.notesFontCombo, 110, 46, this.notesFontSizeCombo, 320, 46,
@@ -137,7 +134,7 @@ namespace Scribbler.Forms
                 this.darkThemeCheck, 16, 176, this.singleClickCheck, 16, 202, this.dailyCountCheck, 16, 228);
             this.Page("Backups", this.autoBackupCheck, 16, 16, new LabelControl { Text = "Backup location:" }, 16, 52,
                 this.backupFolderEdit, 16, 74, this.Button("Browse...", this.BrowseClick), 334, 73);
-            this.Page("Updates", this.checkUpdatesCheck, 16, 16, this.lastCheckedLabel, 16, 52, this.Button("Check now", this.CheckNowClick), 16, 80);
+            this.Page("Updates", this.checkUpdatesCheck, 16, 16, this.Button("Check now", this.CheckNowClick), 16, 52);
             var ok = this.Button("OK", this.OkClick);
             ok.Location = new Point(278, 348);
             var cancel = this.Button("Cancel", null);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using AtomicBiz.View_Models;
-using Core.Common;
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraRichEdit;
@@ -47,16 +46,7 @@ namespace Scribbler.Code
         public void SetMainForm(ScribblerForm form)
         {
             _form = form;
-            RichEdit.ContentChanged += (s, e) => form.textChangeEvent();
-            RichEdit.Enter += (s, e) =>
-            {
-                if (WordProcessorHelper.RichEditBarController != null)
-                {
-                    WordProcessorHelper.RichEditBarController.RichEditControl = RichEdit;
-                }
-                form.SwitchRibbon(SwitchRibbonAction.WordProcessor, null);
-                form.MakeMeActive(PageItemDetails);
-            };
+            DocumentPage.Attach(form, RichEdit, PageItemDetails, null);
         }
     }
 }
