@@ -56,6 +56,8 @@ namespace Scribbler
                         XtraMessageBox.Show(error?.Text ?? "Unable to create the project.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return null;
                     }
+
+                    bookService.CreateDefaultsForNewBook();
                 }
 
                 return Path.Combine(folder, AtomicConst.AtomicFolderFile);

@@ -70,12 +70,13 @@ namespace Scribbler.Forms
                         else if (section == ItemSection.Research && item.ItemType == ItemType.Book)
                         {
                             this.renameBtn.Enabled = false;
-                            this.EditBookmarkBtn.Enabled = item.ItemType == ItemType.BookmarkExt;
                         }
+
+                        this.EditBookmarkBtn.Enabled = item.ItemType == ItemType.BookmarkExt;
 
                         this.newFolderBtn.Enabled = item.ItemType != ItemType.Scene && item.ItemType != ItemType.Note;
                         this.newSceneBtn.Enabled = item.ItemType != ItemType.Note;
-                        this.openBtn.Enabled = item.ItemType == ItemType.Scene || item.ItemType == ItemType.Note || item.ItemType == ItemType.File || item.ItemType == ItemType.BookmarkExt;
+                        this.openBtn.Enabled = item.ItemType == ItemType.Scene || item.ItemType == ItemType.Note || item.ItemType == ItemType.File || item.ItemType == ItemType.Image || item.ItemType == ItemType.BookmarkExt;
                     }
                 }
 

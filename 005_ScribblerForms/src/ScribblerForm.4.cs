@@ -585,7 +585,7 @@ namespace Scribbler.Forms {
         {
             if (item != null)
             {
-                if (item.ItemType == ItemType.File)
+                if (item.ItemType == ItemType.File || item.ItemType == ItemType.Image)
                 {
                     ExternalFileOpenAction(item);
                     return;

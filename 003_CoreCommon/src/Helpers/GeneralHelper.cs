@@ -58,7 +58,7 @@ namespace Core.Common
         public static void OpenUrl(string url, bool newWindow = true)
         {
             if (Environment.OSVersion.Platform == PlatformID.Unix)
-                Process.Start("xdg-open", url);
+                Process.Start("xdg-open", "\"" + url.Replace("\"", "\\\"") + "\"");
             else
                 Process.Start(url);
         }
