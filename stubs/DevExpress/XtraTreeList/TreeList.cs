@@ -259,7 +259,7 @@ namespace DevExpress.XtraTreeList
             foreach (var col in cols)
             {
                 bool first = col == cols[0];
-                var app = new AppearanceObject { BackColor = n.Focused ? ViewInfo.PaintAppearance.FocusedRow.BackColor : BackColor, ForeColor = ForeColor, Font = Font };
+                var app = new AppearanceObject { BackColor = n.Focused ? ViewInfo.PaintAppearance.FocusedRow.BackColor : BackColor, ForeColor = n.Focused ? ViewInfo.PaintAppearance.FocusedRow.ForeColor : ForeColor, Font = Font };
                 NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(n, col.Item1, app));
                 var text = TextRect(n, col, y, h, first);
                 if (first)
