@@ -45,16 +45,27 @@ namespace Scribbler.Tests
     {
         private readonly List<string> _folders = new List<string>();
         private readonly BookService _service = new BookService();
+        private readonly string _recentFile = Path.Combine(GeneralHelper.GetOsFolder(OsFolders.AppDataAs), AtomicConst.RecentBooksList);
+        private readonly byte[] _recent;
 
         public BookServiceTests()
         {
             ServiceTestSetup.Mapping();
+            _recent = File.Exists(_recentFile) ? File.ReadAllBytes(_recentFile) : null;
         }
 
         public void Dispose()
         {
             _service.DeleteLockFile();
             _folders.ForEach(f => Directory.Delete(f, true));
+            if (_recent != null)
+            {
+                File.WriteAllBytes(_recentFile, _recent);
+            }
+            else
+            {
+                File.Delete(_recentFile);
+            }
         }
 
         private string Temp()
