@@ -49,7 +49,7 @@ namespace DevExpress.XtraRichEdit
 
         public RichEditControl()
         {
-            Box = new RichTextBox { BorderStyle = BorderStyle.None, Dock = DockStyle.Fill, HideSelection = false, AcceptsTab = true };
+            Box = new RichTextBox { BorderStyle = BorderStyle.None, Dock = DockStyle.Fill, HideSelection = false, AcceptsTab = true, Font = DocumentFiles.DocumentFont };
             _page.Controls.Add(Box);
             Controls.Add(_page);
             BackColor = Color.FromArgb(200, 200, 200);
@@ -153,7 +153,7 @@ namespace DevExpress.XtraRichEdit
         }
 
         private static string ScaleFonts(string rtf, float factor) => factor == 1f ? rtf :
-            Regex.Replace(rtf, @"\\fs(\d+)", m => @"\fs" + Math.Max(1, (int)Math.Round(int.Parse(m.Groups[1].Value) * factor)));
+            Regex.Replace(rtf, @"\\fs(\d+)", m => @"\fs" + Math.Max(2, 2 * (int)Math.Round(int.Parse(m.Groups[1].Value) * factor / 2)));
 
         private string CleanRtf()
         {

@@ -46,7 +46,9 @@ namespace DevExpress.XtraRichEdit
         private const string OdtText = "urn:oasis:names:tc:opendocument:xmlns:text:1.0";
         private const string OdtOffice = "urn:oasis:names:tc:opendocument:xmlns:office:1.0";
 
-        internal static RichTextBox NewBox() => new RichTextBox { Font = new Font("Times New Roman", 12f) };
+        internal static readonly Font DocumentFont = new Font("Times New Roman", 12f);
+
+        internal static RichTextBox NewBox() => new RichTextBox { Font = DocumentFont };
 
         internal static string FixMonoRtf(string rtf) => Regex.Replace(rtf, @"\\'([0-9A-F]{3,4})", m =>
         {
