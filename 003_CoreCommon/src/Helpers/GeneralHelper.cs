@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 
 namespace Core.Common
 {
-    public static partial class GeneralHelper
+    public static class GeneralHelper
     {
         public static string GetOsFolder(OsFolders folder)
         {
@@ -61,6 +65,55 @@ namespace Core.Common
                 Process.Start("xdg-open", "\"" + url.Replace("\"", "\\\"") + "\"");
             else
                 Process.Start(url);
+        }
+
+        public enum EnglishLanguage { American, British }
+
+        public static EnglishLanguage GetEnglishLanguageVariety(CultureInfo culture)
+        {
+            return culture.Name == "en-US" ? EnglishLanguage.American : EnglishLanguage.British;
+        }
+
+        public static bool FileIsDocument(string fileName)
+        {
+            var ext = Path.GetExtension(fileName).ToLowerInvariant();
+            return new[] { AtomicConst.FileDocx, AtomicConst.FileDoc, AtomicConst.FileRtf, AtomicConst.FileOdt, AtomicConst.FileTxt }.Contains(ext);
+        }
+
+        public static AddedFileTypes GetExternalFileType(string extension)
+        {
+            return Enum.TryParse((extension ?? "").TrimStart('.'), true, out AddedFileTypes type) ? type : AddedFileTypes.Unhandled;
+        }
+
+        public static string MakeValidFileName(string name)
+        {
+            return Path.GetInvalidFileNameChars().Aggregate(name, (current, c) => current.Replace(c, '_'));
+        }
+
+        public static string MakeFullUrl(string url)
+        {
+            url = url.Trim();
+            return url.Contains("://") ? url : "http://" + url;
+        }
+
+        public static string GetExeFolder()
+        {
+            return WithSeparator(AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        public static bool IsOnScreen(Point point)
+        {
+            return Screen.AllScreens.Any(s => s.WorkingArea.Contains(point));
+        }
+
+        public static string PageFourDataFolder()
+        {
+            return Path.Combine(GetOsFolder(OsFolders.MyDocs), "Page Four");
+        }
+
+        public static bool PageFourExists()
+        {
+            return Directory.Exists(PageFourDataFolder());
         }
     }
 }

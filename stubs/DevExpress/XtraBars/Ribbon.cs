@@ -12,18 +12,37 @@ namespace DevExpress.XtraBars.Ribbon
     public partial class RibbonForm : XtraForm
     {
         public RibbonControl Ribbon { get; set; }
+
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (KeyPreview && (keyData & Keys.KeyCode) == Keys.Tab && (keyData & Keys.Control) != 0)
+            {
+                var e = new KeyEventArgs(keyData);
+                OnKeyDown(e);
+                if (e.Handled) return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
     }
 
     public partial class RibbonControl : Control
     {
         private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly Dictionary<Control, PopupMenu> _menus = new Dictionary<Control, PopupMenu>();
+        private Control _focusBeforePageChange;
 
         public RibbonControl()
         {
             Dock = DockStyle.Top;
             Height = 142;
             Controls.Add(_tabs);
+            _tabs.Deselecting += (s, a) => _focusBeforePageChange = FindForm()?.ActiveControl;
+            _tabs.SelectedIndexChanged += (s, a) =>
+            {
+                var form = FindForm();
+                if (form != null && _focusBeforePageChange != null && _focusBeforePageChange != _tabs && !_focusBeforePageChange.IsDisposed) form.ActiveControl = _focusBeforePageChange;
+                _focusBeforePageChange = null;
+            };
             Items = new DXCollection<BarItem> { Added = i => i.Ribbon = this };
             Pages = new DXCollection<RibbonPage> { Added = p => { p.Ribbon = this; Sync(); }, Removed = p => Sync() };
         }

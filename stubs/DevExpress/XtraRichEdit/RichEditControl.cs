@@ -8,7 +8,10 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraBars;
 using DevExpress.XtraRichEdit.API.Native;
+using DevExpress.XtraRichEdit.UI;
 using DevExpress.XtraSpellChecker;
 
 namespace DevExpress.XtraRichEdit
@@ -31,6 +34,10 @@ namespace DevExpress.XtraRichEdit
         public RichEditBarController(IContainer container) { container?.Add(this); }
 
         public RichEditControl RichEditControl { get; set; }
+
+        private DXCollection<BarItem> _barItems;
+
+        public DXCollection<BarItem> BarItems => _barItems ?? (_barItems = new DXCollection<BarItem> { Added = i => { if (i is ShowLineSpacingFormItem f) f.Controller = this; if (i is CheckSpellingItem c) c.Controller = this; } });
     }
 
     public partial class RichEditControl : Control
@@ -52,6 +59,7 @@ namespace DevExpress.XtraRichEdit
             Box = new RichTextBox { BorderStyle = BorderStyle.None, Dock = DockStyle.Fill, HideSelection = false, AcceptsTab = true, Font = DocumentFiles.DocumentFont };
             _page.Controls.Add(Box);
             Controls.Add(_page);
+            _ = Box.Handle;
             BackColor = Color.FromArgb(200, 200, 200);
             Document = new Document(Box) { GetRtf = CleanRtf };
             Document.SetRtf = rtf => { Box.Rtf = ScaleFonts(rtf, _zoom); DocumentFiles.TrimLastPar(Box); _marks.Clear(); CheckSpelling(); };

@@ -17,6 +17,21 @@ namespace DevExpress.XtraTab
 
         public XtraTabControl() { TabPages = new XtraTabPageCollection(this); }
 
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (IsHandleCreated) BeginInvoke((Action)ShowSelectedPageOnly);
+        }
+
+        private void ShowSelectedPageOnly()
+        {
+            foreach (TabPage page in base.TabPages)
+            {
+                if (page != SelectedTab && page.Visible) page.Hide();
+            }
+            SelectedTab?.Show();
+        }
+
         public new XtraTabPageCollection TabPages { get; }
 
         public event TabPageChangedEventHandler SelectedPageChanged;

@@ -90,6 +90,12 @@ namespace DevExpress.XtraRichEdit.API.Native
 
         public string Text => Box.Text;
 
+        public void Replace(DocumentRange range, string text)
+        {
+            Box.Select(range.Start.ToInt(), range.Length);
+            Box.SelectedText = text;
+        }
+
         public string RtfText { get => GetRtf(); set => SetRtf(value); }
 
         public ParagraphCollection Paragraphs => new ParagraphCollection(Box.Text);

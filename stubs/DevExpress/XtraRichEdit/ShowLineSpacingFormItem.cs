@@ -1,19 +1,7 @@
-// Stand-in for DevExpress (not served by any registry here): the bar controller's items and the paragraph form item.
+// Stand-in for DevExpress (not served by any registry here): the Paragraph bar item and its form.
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.Utils;
 using DevExpress.XtraBars;
-using DevExpress.XtraRichEdit.UI;
-
-namespace DevExpress.XtraRichEdit
-{
-    public partial class RichEditBarController
-    {
-        private DXCollection<BarItem> _barItems;
-
-        public DXCollection<BarItem> BarItems => _barItems ?? (_barItems = new DXCollection<BarItem> { Added = i => { if (i is ShowLineSpacingFormItem f) f.Controller = this; if (i is CheckSpellingItem c) c.Controller = this; } });
-    }
-}
 
 namespace DevExpress.XtraRichEdit.UI
 {
