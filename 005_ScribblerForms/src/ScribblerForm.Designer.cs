@@ -32,6 +32,7 @@ namespace Scribbler.Forms
             this.wordCountTimer = new Timer(this.components);
             this.saveDocsTimer = new Timer(this.components);
             this.recentlyOpenedTimer = new Timer(this.components);
+            this.treeImages = new ImageList(this.components);
             this.openFileDialog1 = new OpenFileDialog();
             this.saveFileDialog1 = new SaveFileDialog();
             this.folderBrowserDialog1 = new FolderBrowserDialog();
@@ -262,6 +263,8 @@ namespace Scribbler.Forms
             this.dockManager1.ClosingPanel += new DevExpress.XtraBars.Docking.DockPanelCancelEventHandler(this.NotesPanelClosing);
 
             // left section: trees and find in project
+            this.treeImages.ColorDepth = ColorDepth.Depth32Bit;
+            this.treeImages.Images.AddStrip(new Bitmap(16 * 61, 16));
             this.treeListManuscript = this.ProjectTree(this.treeListColumn1 = new TreeListColumn(), this.xtraTabPage1);
             this.treeListManuscript.CustomColumnSort += new CustomColumnSortEventHandler(this.treeListManuscript_CustomColumnSort);
             this.treeListFragments = this.ProjectTree(this.treeListColumn4 = new TreeListColumn(), this.xtraTabPage5);
@@ -412,6 +415,7 @@ namespace Scribbler.Forms
             tree.OptionsView.ShowIndicator = false;
             tree.OptionsView.ShowHorzLines = false;
             tree.OptionsView.FocusRectStyle = DrawFocusRectStyle.None;
+            tree.SelectImageList = this.treeImages;
             tree.GetSelectImage += new GetSelectImageEventHandler(this.TreeGetSelectImage);
             tree.ShowingEditor += new System.ComponentModel.CancelEventHandler(this.TreelistShowingEditor);
             tree.ShownEditor += new System.EventHandler(this.TreeListShownEditor);
@@ -589,6 +593,7 @@ namespace Scribbler.Forms
         private Timer wordCountTimer;
         private Timer saveDocsTimer;
         private Timer recentlyOpenedTimer;
+        private ImageList treeImages;
         private OpenFileDialog openFileDialog1;
         private SaveFileDialog saveFileDialog1;
         private FolderBrowserDialog folderBrowserDialog1;

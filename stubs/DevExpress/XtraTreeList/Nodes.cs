@@ -67,9 +67,9 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public TreeListNode PrevNode => Owner[Owner.IndexOf(this) - 1];
 
-        public bool Expanded { get => _expanded; set { if (value) Expand(); else Collapse(); } }
+        public bool Expanded { get => _expanded && HasChildren; set { if (value) Expand(); else Collapse(); } }
 
-        internal void SetExpanded(bool value) => _expanded = value && HasChildren;
+        internal void SetExpanded(bool value) => _expanded = value;
 
         public void Expand()
         {
@@ -80,7 +80,7 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public void Collapse()
         {
-            if (!_expanded) return;
+            if (!Expanded) return;
             var e = new BeforeCollapseEventArgs(this);
             TreeList.RaiseBeforeCollapse(e);
             if (!e.CanCollapse) return;
