@@ -10,7 +10,7 @@ namespace Scribbler.Forms
     using DevExpress.Utils;
     using DevExpress.XtraBars;
     using DevExpress.XtraEditors;
-    using Scribbler.Forms.Search;
+    using DevExpress.XtraRichEdit.Forms;
     using DevExpress.XtraTab;
     using DevExpress.XtraTreeList;
     using DevExpress.XtraTreeList.Nodes;

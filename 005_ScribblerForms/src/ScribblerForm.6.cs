@@ -25,7 +25,6 @@ using DevExpress.XtraBars.Ribbon;
 using Scribbler.Code.Interfaces;
 using Scribbler.ApiCalls;
 using Scribbler.Code;
-using Scribbler.Forms.Search;
 
 namespace Scribbler.Forms
 {

@@ -11,7 +11,6 @@ using DevExpress.XtraRichEdit;
 using DevExpress.XtraSpellChecker;
 using DevExpress.XtraTab;
 using Scribbler.Forms;
-using Scribbler.Forms.Search;
 
 namespace Scribbler.Code
 {
@@ -92,14 +91,6 @@ namespace Scribbler.Code
         public static void Attach(ScribblerForm form, RichEditControl richEdit, TreeItemViewModel item, DocumentPage page)
         {
             richEdit.ContentChanged += (s, e) => form.textChangeEvent();
-            richEdit.KeyDown += (s, e) =>
-            {
-                if (e.Control && e.KeyCode == Keys.F)
-                {
-                    new SearchTextForm(richEdit).Show(form);
-                    e.Handled = true;
-                }
-            };
             richEdit.Enter += (s, e) =>
             {
                 if (WordProcessorHelper.RichEditBarController != null)

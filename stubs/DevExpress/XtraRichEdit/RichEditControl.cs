@@ -10,7 +10,9 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraBars;
+using DevExpress.XtraEditors;
 using DevExpress.XtraRichEdit.API.Native;
+using DevExpress.XtraRichEdit.Forms;
 using DevExpress.XtraRichEdit.UI;
 using DevExpress.XtraSpellChecker;
 
@@ -40,7 +42,7 @@ namespace DevExpress.XtraRichEdit
         public DXCollection<BarItem> BarItems => _barItems ?? (_barItems = new DXCollection<BarItem> { Added = i => { if (i is ShowLineSpacingFormItem f) f.Controller = this; if (i is CheckSpellingItem c) c.Controller = this; } });
     }
 
-    public partial class RichEditControl : Control
+    public partial class RichEditControl : ContainerControl
     {
         private static readonly Color MarkColor = Color.FromArgb(255, 0, 1);
         internal readonly RichTextBox Box;
@@ -66,7 +68,15 @@ namespace DevExpress.XtraRichEdit
             ActiveView = new RichEditView(this);
             Box.TextChanged += (s, e) => { TrackEdit(); if (!_marking) { ContentChanged?.Invoke(this, e); _spellTimer.Stop(); _spellTimer.Start(); } };
             Box.ModifiedChanged += (s, e) => { if (!_marking) ModifiedChanged?.Invoke(this, e); };
-            Box.KeyDown += (s, e) => OnKeyDown(e);
+            Box.KeyDown += (s, e) =>
+            {
+                OnKeyDown(e);
+                if (!e.Handled && e.KeyData == (Keys.Control | Keys.F))
+                {
+                    ShowSearchForm();
+                    e.Handled = e.SuppressKeyPress = true;
+                }
+            };
             Box.KeyUp += (s, e) => OnKeyUp(e);
             Box.KeyPress += (s, e) => OnKeyPress(e);
             Box.MouseDown += (s, e) => OnMouseDown(e);
@@ -294,31 +304,8 @@ namespace DevExpress.XtraRichEdit
 
         public void ShowSearchForm()
         {
-            var form = new Form { Text = "Find", FormBorderStyle = FormBorderStyle.FixedToolWindow, ClientSize = new Size(330, 70), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false };
-            var find = new TextBox { Location = new Point(10, 10), Width = 220, Text = Box.SelectedText };
-            var next = new Button { Text = "Find Next", Location = new Point(240, 8), Width = 80 };
-            var matchCase = new CheckBox { Text = "Match case", Location = new Point(10, 40), AutoSize = true };
-            var whole = new CheckBox { Text = "Whole word", Location = new Point(120, 40), AutoSize = true };
-            next.Click += (s, e) =>
-            {
-                var options = (matchCase.Checked ? SearchOptions.CaseSensitive : SearchOptions.None) | (whole.Checked ? SearchOptions.WholeWord : SearchOptions.None);
-                int from = Box.SelectionStart + Box.SelectionLength;
-                var search = Document.StartSearch(find.Text, options, SearchDirection.Forward, Document.CreateRange(from, Box.TextLength - from));
-                if (!search.FindNext())
-                {
-                    search = Document.StartSearch(find.Text, options, SearchDirection.Forward, Document.Range);
-                    search.FindNext();
-                }
-                form.Text = search.CurrentResult == null ? "Find: not found" : "Find";
-                if (search.CurrentResult != null)
-                {
-                    Document.Selection = search.CurrentResult;
-                    Box.ScrollToCaret();
-                }
-            };
-            form.AcceptButton = next;
-            form.Controls.AddRange(new Control[] { find, next, matchCase, whole });
-            form.Show(FindForm());
+            Application.OpenForms.OfType<SearchTextForm>().FirstOrDefault()?.Close();
+            new SearchTextForm(this).Show(FindForm());
         }
 
         public void ShowPrintDialog()
@@ -335,8 +322,15 @@ namespace DevExpress.XtraRichEdit
                     rest = rest.Substring(chars);
                     e.HasMorePages = rest.Length > 0;
                 };
-                if (dialog.ShowDialog(FindForm()) == DialogResult.OK)
-                    doc.Print();
+                try
+                {
+                    if (dialog.ShowDialog(FindForm()) == DialogResult.OK)
+                        doc.Print();
+                }
+                catch (InvalidPrinterException ex)
+                {
+                    XtraMessageBox.Show(ex.Message, "Print", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
         }
 

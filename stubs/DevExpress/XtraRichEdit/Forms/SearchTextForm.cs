@@ -1,10 +1,10 @@
+// Stand-in for DevExpress (not served by any registry here): the rich-edit control's find dialog.
 using System;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using DevExpress.XtraRichEdit;
 using DevExpress.XtraRichEdit.API.Native;
 
-namespace Scribbler.Forms.Search
+namespace DevExpress.XtraRichEdit.Forms
 {
     public class SearchTextForm : XtraForm
     {
@@ -14,7 +14,7 @@ namespace Scribbler.Forms.Search
         private SimpleButton findButton;
         private LabelControl resultLabel;
 
-        public SearchTextForm(RichEditControl richEdit)
+        internal SearchTextForm(RichEditControl richEdit)
         {
             _richEdit = richEdit;
             InitializeComponent();
