@@ -30,6 +30,7 @@ namespace DevExpress.LookAndFeel
         {
             if (!(control is CheckBox box && box.Checked && box.Appearance == Appearance.Button)) control.BackColor = BackColor;
             control.ForeColor = Dark ? Color.FromArgb(220, 220, 220) : Color.Empty;
+            if (control is XtraRichEdit.RichEditControl) return;
             foreach (Control child in control.Controls) Apply(child);
         }
     }

@@ -66,6 +66,7 @@ namespace DevExpress.XtraGrid
             try
             {
                 Grid.DataSource = null;
+                Grid.BindingContext = new BindingContext();
                 Grid.Columns.Clear();
                 Grid.AutoGenerateColumns = view == null || view.Columns.Count == 0;
                 foreach (var c in view?.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex) ?? Enumerable.Empty<Columns.GridColumn>())
@@ -77,6 +78,7 @@ namespace DevExpress.XtraGrid
                 Grid.DefaultCellStyle.Padding = new Padding(pad.Left, 0, pad.Right, 0);
                 Grid.RowTemplate.Height = Font.Height + 9 + pad.Vertical;
                 Grid.DataSource = _dataSource;
+                row = Math.Min(row, Grid.Rows.Count - 1);
                 if (row >= 0 && row < Grid.Rows.Count && Grid.ColumnCount > 0) Grid.CurrentCell = Grid.Rows[row].Cells[Grid.Columns.Cast<DataGridViewColumn>().First(c => c.Visible).Index];
             }
             finally { Binding = false; }

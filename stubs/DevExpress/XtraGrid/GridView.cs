@@ -41,6 +41,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         private const int InvalidRowHandle = int.MinValue;
         private readonly Dictionary<GridSummaryItem, string> _totals = new Dictionary<GridSummaryItem, string>();
         private int _lastRow = InvalidRowHandle;
+        private object _lastSource;
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
         public event CustomSummaryEventHandler CustomSummaryCalculate;
@@ -65,8 +66,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         internal void RaiseFocusedRowChanged()
         {
             int row = FocusedRowHandle, prev = _lastRow;
-            if (row == prev) return;
+            if (row == prev && DataSource == _lastSource) return;
             _lastRow = row;
+            _lastSource = DataSource;
             FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, row));
         }
 

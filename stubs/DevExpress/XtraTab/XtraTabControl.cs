@@ -2,6 +2,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraTab.ViewInfo;
@@ -10,6 +11,8 @@ namespace DevExpress.XtraTab
 {
     public partial class XtraTabControl : TabControl
     {
+        private static readonly FieldInfo SelectedIndexField = typeof(TabControl).GetField("selected_index", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo RedrawMethod = typeof(TabControl).GetMethod("Redraw", BindingFlags.NonPublic | BindingFlags.Instance);
         private bool _syncing;
         private int _updating;
         private DefaultBoolean _showTabHeader = DefaultBoolean.Default;
@@ -90,8 +93,14 @@ namespace DevExpress.XtraTab
                 for (int i = 0; i < want.Count; i++)
                 {
                     if (i < base.TabPages.Count && base.TabPages[i] == want[i]) continue;
-                    base.TabPages.Remove(want[i]);
-                    base.TabPages.Insert(i, want[i]);
+                    if (!base.TabPages.Contains(want[i]))
+                    {
+                        base.TabPages.Insert(i, want[i]);
+                        continue;
+                    }
+                    Controls.SetChildIndex(want[i], i);
+                    if (selected != null) SelectedIndexField.SetValue(this, base.TabPages.IndexOf(selected));
+                    RedrawMethod.Invoke(this, null);
                 }
                 while (base.TabPages.Count > want.Count) base.TabPages.RemoveAt(want.Count);
                 if (selected != null && want.Contains(selected)) SelectedTab = selected;
