@@ -663,7 +663,7 @@ namespace Scribbler.Forms {
                     }
                     else
                     {
-                        if (ActiveControl is TreeList)
+                        if (ActiveControl is TreeList && GetActiveSearchResultsTree() == null)
                         {
                             OpenCurrentNode();
                         }

@@ -300,7 +300,7 @@ namespace Scribbler.Forms
         {
             Core.Forms.About aboutDlg = new Core.Forms.About();
             aboutDlg.StartPosition = FormStartPosition.CenterParent;
-            aboutDlg.ShowDialog();
+            aboutDlg.ShowDialog(this);
             if (aboutDlg.CheckForUpdates)
             {
                 DoCheckForUpdates(false);

@@ -403,6 +403,7 @@ namespace Scribbler.Forms
                 pageFourBtn.Visibility = GeneralHelper.PageFourExists() ? BarItemVisibility.Always : BarItemVisibility.Never;
                 SetActivePage();
                 GetSettings();
+                Settings.CheckForUpdatesNow = appsettings.CheckForUpdates;
 
                 smartEditFolderBtn.Down = Settings.Scope == "Folder";
                 smartEditDocumentBtn.Down = Settings.Scope == "Document";

@@ -393,12 +393,12 @@ namespace Scribbler.Tests
         {
             var data = NewProject();
             Scene(data.ContentTree, "One", "one two three");
-            Scene(data.ContentTree, "Two", "four five");
+            Scene(data.ContentTree, "Two", "four — five...");
             Scene(data.ContentTree, "Note", "not counted at all", ItemType.Note);
             Scene(data.FragmentsTree, "Frag", "six");
             var total = _service.GetTotalWordCount(data.ContentTree);
             Assert.Equal(5, total.WordCount);
-            Assert.Equal(22, total.CharacterCount);
+            Assert.Equal(27, total.CharacterCount);
 
             new BookDb { ConnectionString = Book.GetInstance().ConnectionString }.SetStats(new StatsDataModel { Date = DateTime.Today.AddDays(-1), DocWordCount = 2, SecondsWorked = 60 });
             Assert.True(_service.SetDailyWordCounts(data.ContentTree, data.FragmentsTree, "Renamed"));
@@ -434,6 +434,8 @@ namespace Scribbler.Tests
 
             Preserve(Path.Combine(GeneralHelper.GetOsFolder(OsFolders.AppDataAs), AtomicConst.RecentBooksList), () =>
             {
+                Assert.True(_service.OpenBook(Book.GetInstance().AtomicFile));
+                Assert.Empty(_service.GetRecentBooks());
                 _service.UpdateRecentBooks("/nonexistent/atomic.scribbler");
                 _service.UpdateRecentBooks();
                 var recent = _service.GetRecentBooks();

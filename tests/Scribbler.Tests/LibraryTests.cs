@@ -21,6 +21,7 @@ namespace Scribbler.Tests
 
             var loaded = new SmartEditProProjectsList();
             loaded.LoadProjects();
+            loaded.GetProject("Apple");
             Assert.Equal(new[] { "Apple", "Zebra" }, loaded.Projects.Select(p => p.Name));
             Assert.Equal("/tmp/zebra", new SmartEditProProjectsList().GetProject("Zebra").Folder);
             Assert.Null(new SmartEditProProjectsList().GetProject("Missing"));

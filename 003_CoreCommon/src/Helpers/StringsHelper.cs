@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Core.Common
 {
@@ -9,6 +10,11 @@ namespace Core.Common
         {
             var i = text.IndexOf(find, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
             return i < 0 ? "" : text.Substring(i + find.Length);
+        }
+
+        public static int WordCount(this string text)
+        {
+            return string.IsNullOrEmpty(text) ? 0 : Regex.Matches(text, @"\w[\w'’-]*").Count;
         }
 
         public static string GetFirstWords(string text, int count)

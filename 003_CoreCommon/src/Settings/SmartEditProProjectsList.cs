@@ -33,6 +33,7 @@ namespace Core.Common.Settings
             try
             {
                 var sFile = string.Format("{0}{1}", GeneralHelper.GetOsFolder(OsFolders.MyDocsSewProProjects), "projects.txt");
+                Projects.Clear();
                 if (File.Exists(sFile))
                 {
                     var lines = new List<string>();

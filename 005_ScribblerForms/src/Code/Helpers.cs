@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Text.RegularExpressions;
 
 namespace Scribbler.Code
 {
@@ -30,11 +29,6 @@ namespace Scribbler.Code
 
     public static class StringExtensions
     {
-        public static int WordCount(this string text)
-        {
-            return string.IsNullOrEmpty(text) ? 0 : Regex.Matches(text, @"\w[\w'’-]*").Count;
-        }
-
         public static float ToFloatDefault(this string text, float defaultValue)
         {
             return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;

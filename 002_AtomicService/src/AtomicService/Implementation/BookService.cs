@@ -73,6 +73,7 @@ namespace AtomicService.Implementation
                 {
                     return Failed($"Unable to create the project ({status}).");
                 }
+                UpdateRecentBooks();
                 return GetAllItems(ItemSection.Book).First(i => i.ParentId == 0);
             }
             catch (Exception ex)
@@ -423,7 +424,6 @@ namespace AtomicService.Implementation
                 File.WriteAllText(CurrentBook.LockFile, Process.GetCurrentProcess().Id.ToString());
                 _statsTime = DateTime.UtcNow;
                 UpdateAtomicFileDate();
-                UpdateRecentBooks();
                 return true;
             }
             catch (Exception ex)
@@ -778,7 +778,7 @@ namespace AtomicService.Implementation
             var texts = scenesList.Where(i => i.ItemType == ItemType.Scene).ToList().Select(i => LoadText(GetFileName(i))).ToList();
             return new InformationModel
             {
-                WordCount = texts.Sum(t => (long)t.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Length), CharacterCount = texts.Sum(t => (long)t.Length)
+                WordCount = texts.Sum(t => (long)t.WordCount()), CharacterCount = texts.Sum(t => (long)t.Length)
             };
         }
 
