@@ -166,7 +166,7 @@ namespace DevExpress.XtraRichEdit
         private string CleanRtf()
         {
             string rtf = Box.Rtf.Replace(@"\red255\green0\blue1;", @"\red0\green0\blue0;");
-            return DocumentFiles.FixMonoRtf(ScaleFonts(rtf, 1f / _zoom));
+            return DocumentFiles.FixMonoRtf(Box, ScaleFonts(rtf, 1f / _zoom));
         }
 
         private void SpellingChanged(object sender, EventArgs e)

@@ -1,10 +1,12 @@
 // Stand-in for DevExpress (not served by any registry here): the windowless document server and the file formats.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -14,6 +16,7 @@ using DevExpress.XtraRichEdit.API.Native;
 using DocumentFormat.OpenXml.Packaging;
 using OX = DocumentFormat.OpenXml;
 using W = DocumentFormat.OpenXml.Wordprocessing;
+using TextRun = System.Tuple<string, System.Drawing.FontStyle>;
 
 namespace DevExpress.XtraRichEdit
 {
@@ -45,12 +48,30 @@ namespace DevExpress.XtraRichEdit
     {
         private const string OdtText = "urn:oasis:names:tc:opendocument:xmlns:text:1.0";
         private const string OdtOffice = "urn:oasis:names:tc:opendocument:xmlns:office:1.0";
+        private const string OdtStyle = "urn:oasis:names:tc:opendocument:xmlns:style:1.0";
+        private const string OdtFo = "urn:oasis:names:tc:opendocument:xmlns:xsl-fo-compatible:1.0";
+        private const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
         internal static readonly Font DocumentFont = new Font("Times New Roman", 12f);
 
         internal static RichTextBox NewBox() => new RichTextBox { Font = DocumentFont };
 
-        internal static string FixMonoRtf(string rtf) => Regex.Replace(rtf, @"\\'([0-9A-F]{3,4})", m =>
+        internal static string FixMonoRtf(RichTextBox box, string rtf)
+        {
+            var aligns = Paragraphs(box).Select(p => p.Item1).ToList();
+            int k = -1;
+            var last = HorizontalAlignment.Left;
+            rtf = Regex.Replace(rtf, @"\\\\|\\pard?(?![a-z])", m =>
+            {
+                if (m.Value == @"\\" || (m.Value == @"\pard" && k >= 0) || ++k >= aligns.Count || aligns[k] == last)
+                    return m.Value;
+                last = aligns[k];
+                return m.Value + @"\q" + "lrc"[(int)last];
+            });
+            return FixMonoChars(rtf);
+        }
+
+        private static string FixMonoChars(string rtf) => Regex.Replace(rtf, @"\\'([0-9A-F]{3,4})", m =>
         {
             var hex = m.Groups[1].Value;
             for (int n = hex.Length; n > 2; n--)
@@ -61,6 +82,62 @@ namespace DevExpress.XtraRichEdit
             }
             return m.Value;
         });
+
+        private static object Get(object o, string name) => o.GetType().GetField(name, Members)?.GetValue(o) ?? o.GetType().GetProperty(name, Members)?.GetValue(o);
+
+        private static List<Tuple<HorizontalAlignment, List<TextRun>>> Paragraphs(RichTextBox box)
+        {
+            var doc = typeof(TextBoxBase).GetField("document", Members).GetValue(box);
+            var paras = new List<Tuple<HorizontalAlignment, List<TextRun>>>();
+            bool start = true;
+            for (int i = 1; i <= (int)Get(doc, "Lines"); i++)
+            {
+                var line = doc.GetType().GetMethod("GetLine", Members).Invoke(doc, new object[] { i });
+                if (start)
+                    paras.Add(Tuple.Create((HorizontalAlignment)Get(line, "alignment"), new List<TextRun>()));
+                string text = Get(line, "text").ToString().TrimEnd('\r', '\n');
+                for (var tag = Get(line, "tags"); tag != null; tag = Get(tag, "Next"))
+                {
+                    int from = (int)Get(tag, "Start") - 1, length = Math.Min((int)Get(tag, "Length"), text.Length - from);
+                    if (length > 0)
+                        Merge(paras[paras.Count - 1].Item2, Tuple.Create(text.Substring(from, length), ((Font)Get(tag, "Font")).Style));
+                }
+                start = Get(line, "ending").ToString() != "Wrap";
+            }
+            return paras;
+        }
+
+        private static List<TextRun> Merge(List<TextRun> runs, TextRun r)
+        {
+            if (runs.Count > 0 && runs[runs.Count - 1].Item2 == r.Item2)
+                runs[runs.Count - 1] = Tuple.Create(runs[runs.Count - 1].Item1 + r.Item1, r.Item2);
+            else if (r.Item1.Length > 0)
+                runs.Add(r);
+            return runs;
+        }
+
+        private static void SetRuns(Document doc, IEnumerable<IEnumerable<TextRun>> paragraphs)
+        {
+            var paras = paragraphs.Select(p => p.Aggregate(new List<TextRun>(), Merge)).ToList();
+            var font = doc.Box.Font;
+            doc.Box.Rtf = @"{\rtf1\ansi\deff0{\fonttbl{\f0 " + font.Name + @";}}\pard\plain\f0\fs" + (int)Math.Round(font.SizeInPoints * 2) + " " +
+                string.Join(@"\par ", paras.Select(p => string.Concat(p.Select(r => (r.Item2.HasFlag(FontStyle.Bold) ? @"\b" : @"\b0") + (r.Item2.HasFlag(FontStyle.Italic) ? @"\i" : @"\i0") + (r.Item2.HasFlag(FontStyle.Underline) ? @"\ul " : @"\ul0 ") +
+                    string.Concat(r.Item1.Select(c => c == '\\' || c == '{' || c == '}' ? @"\" + c : c == '\t' ? @"\tab " : c < 32 || c > 126 ? @"\u" + (short)c + "?" : c.ToString())))))) + "}";
+            int at = 0;
+            foreach (var p in paras)
+            {
+                foreach (var r in p)
+                {
+                    if (r.Item1.Length == 1)
+                    {
+                        doc.Box.Select(at, 1);
+                        doc.Box.SelectionFont = new Font(font, r.Item2);
+                    }
+                    at += r.Item1.Length;
+                }
+                at++;
+            }
+        }
 
         internal static void TrimLastPar(RichTextBox box)
         {
@@ -106,15 +183,20 @@ namespace DevExpress.XtraRichEdit
                     break;
                 case DocumentFormat.OpenXml:
                     using (var word = WordprocessingDocument.Open(fileName, false))
-                        doc.Box.Text = string.Join("\n", word.MainDocumentPart.Document.Body.Descendants<W.Paragraph>().Select(ParagraphText));
+                        SetRuns(doc, word.MainDocumentPart.Document.Body.Descendants<W.Paragraph>().Select(p => p.Descendants<W.Run>().Select(r => Tuple.Create(RunText(r), RunStyle(r.RunProperties)))));
                     break;
                 case DocumentFormat.OpenDocument:
                     using (var zip = ZipFile.OpenRead(fileName))
                     using (var s = zip.GetEntry("content.xml").Open())
                     {
-                        XNamespace t = OdtText;
-                        var body = XDocument.Load(s).Descendants(XName.Get("text", OdtOffice)).First();
-                        doc.Box.Text = string.Join("\n", body.Descendants().Where(e => e.Name == t + "p" || e.Name == t + "h").Select(OdtText2));
+                        XNamespace t = OdtText, st = OdtStyle, fo = OdtFo;
+                        var content = XDocument.Load(s, LoadOptions.PreserveWhitespace);
+                        var styles = new Dictionary<string, FontStyle>();
+                        foreach (var x in content.Descendants(st + "text-properties"))
+                            styles[(string)x.Parent.Attribute(st + "name") ?? ""] = ((string)x.Attribute(fo + "font-weight") == "bold" ? FontStyle.Bold : 0) |
+                                ((string)x.Attribute(fo + "font-style") == "italic" ? FontStyle.Italic : 0) | (((string)x.Attribute(st + "text-underline-style") ?? "none") != "none" ? FontStyle.Underline : 0);
+                        var body = content.Descendants(XName.Get("text", OdtOffice)).First();
+                        SetRuns(doc, body.Descendants().Where(e => e.Name == t + "p" || e.Name == t + "h").Select(p => OdtRuns(p, OdtStyleOf(p, styles, 0), styles)));
                     }
                     break;
                 default:
@@ -122,10 +204,15 @@ namespace DevExpress.XtraRichEdit
             }
         }
 
-        private static string ParagraphText(W.Paragraph p)
+        private static FontStyle RunStyle(W.RunProperties rp) => (IsOn(rp?.Bold) ? FontStyle.Bold : 0) | (IsOn(rp?.Italic) ? FontStyle.Italic : 0) |
+            (rp?.Underline != null && rp.Underline.Val?.Value != W.UnderlineValues.None ? FontStyle.Underline : 0);
+
+        private static bool IsOn(W.OnOffType o) => o != null && (o.Val == null || o.Val.Value);
+
+        private static string RunText(W.Run r)
         {
             var sb = new StringBuilder();
-            foreach (var e in p.Descendants())
+            foreach (var e in r.Descendants())
             {
                 if (e is W.Text txt) sb.Append(txt.Text);
                 else if (e is W.TabChar) sb.Append('\t');
@@ -134,25 +221,26 @@ namespace DevExpress.XtraRichEdit
             return sb.ToString();
         }
 
-        private static string OdtText2(XElement p)
+        private static FontStyle OdtStyleOf(XElement e, Dictionary<string, FontStyle> styles, FontStyle style) =>
+            styles.TryGetValue((string)e.Attribute(XName.Get("style-name", OdtText)) ?? "", out var s) ? style | s : style;
+
+        private static IEnumerable<TextRun> OdtRuns(XElement p, FontStyle style, Dictionary<string, FontStyle> styles)
         {
-            var sb = new StringBuilder();
             foreach (var n in p.Nodes())
             {
-                if (n is XText x) sb.Append(x.Value);
+                if (n is XText x) yield return Tuple.Create(x.Value, style);
                 else if (n is XElement e)
                 {
                     switch (e.Name.LocalName)
                     {
-                        case "s": sb.Append(' ', (int?)e.Attribute(XName.Get("c", OdtText)) ?? 1); break;
-                        case "tab": sb.Append('\t'); break;
-                        case "line-break": sb.Append('\v'); break;
+                        case "s": yield return Tuple.Create(new string(' ', (int?)e.Attribute(XName.Get("c", OdtText)) ?? 1), style); break;
+                        case "tab": yield return Tuple.Create("\t", style); break;
+                        case "line-break": yield return Tuple.Create("\v", style); break;
                         case "p": case "h": case "note": break;
-                        default: sb.Append(OdtText2(e)); break;
+                        default: foreach (var r in OdtRuns(e, OdtStyleOf(e, styles, style), styles)) yield return r; break;
                     }
                 }
             }
-            return sb.ToString();
         }
 
         internal static void Save(Document doc, string fileName, DocumentFormat format)
@@ -172,8 +260,9 @@ namespace DevExpress.XtraRichEdit
                 case DocumentFormat.OpenXml:
                     using (var word = WordprocessingDocument.Create(fileName, OX.WordprocessingDocumentType.Document))
                     {
-                        word.AddMainDocumentPart().Document = new W.Document(new W.Body(paras.Select(p =>
-                            new W.Paragraph(new W.Run(new W.Text(p) { Space = OX.SpaceProcessingModeValues.Preserve })))));
+                        word.AddMainDocumentPart().Document = new W.Document(new W.Body(Paragraphs(doc.Box).Select(p => new W.Paragraph(p.Item2.Select(r => new W.Run(
+                            new W.RunProperties { Bold = r.Item2.HasFlag(FontStyle.Bold) ? new W.Bold() : null, Italic = r.Item2.HasFlag(FontStyle.Italic) ? new W.Italic() : null, Underline = r.Item2.HasFlag(FontStyle.Underline) ? new W.Underline { Val = W.UnderlineValues.Single } : null },
+                            new W.Text(r.Item1) { Space = OX.SpaceProcessingModeValues.Preserve }))))));
                     }
                     break;
                 case DocumentFormat.OpenDocument:
@@ -184,14 +273,23 @@ namespace DevExpress.XtraRichEdit
                         Entry(zip, "mimetype", "application/vnd.oasis.opendocument.text", CompressionLevel.NoCompression);
                         Entry(zip, "META-INF/manifest.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><manifest:manifest xmlns:manifest=\"urn:oasis:names:tc:opendocument:xmlns:manifest:1.0\" manifest:version=\"1.2\">" +
                             "<manifest:file-entry manifest:full-path=\"/\" manifest:media-type=\"application/vnd.oasis.opendocument.text\"/><manifest:file-entry manifest:full-path=\"content.xml\" manifest:media-type=\"text/xml\"/></manifest:manifest>", CompressionLevel.Optimal);
-                        Entry(zip, "content.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><office:document-content xmlns:office=\"" + OdtOffice + "\" xmlns:text=\"" + OdtText + "\" office:version=\"1.2\"><office:body><office:text>" +
-                            string.Concat(paras.Select(p => "<text:p>" + SecurityElement.Escape(p).Replace("\t", "<text:tab/>").Replace("\v", "<text:line-break/>") + "</text:p>")) +
+                        Entry(zip, "content.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><office:document-content xmlns:office=\"" + OdtOffice + "\" xmlns:text=\"" + OdtText + "\" xmlns:style=\"" + OdtStyle + "\" xmlns:fo=\"" + OdtFo + "\" office:version=\"1.2\"><office:automatic-styles>" +
+                            string.Concat(Enumerable.Range(1, 7).Select(n => "<style:style style:name=\"T" + n + "\" style:family=\"text\"><style:text-properties" + ((n & 1) != 0 ? " fo:font-weight=\"bold\"" : "") + ((n & 2) != 0 ? " fo:font-style=\"italic\"" : "") +
+                                ((n & 4) != 0 ? " style:text-underline-style=\"solid\" style:text-underline-width=\"auto\" style:text-underline-color=\"font-color\"" : "") + "/></style:style>")) + "</office:automatic-styles><office:body><office:text>" +
+                            string.Concat(Paragraphs(doc.Box).Select(p => "<text:p>" + string.Concat(p.Item2.Select(OdtRun)) + "</text:p>")) +
                             "</office:text></office:body></office:document-content>", CompressionLevel.Optimal);
                     }
                     break;
                 default:
                     throw new NotSupportedException("Unsupported document format: " + Path.GetFileName(fileName));
             }
+        }
+
+        private static string OdtRun(TextRun r)
+        {
+            string text = SecurityElement.Escape(r.Item1).Replace("\t", "<text:tab/>").Replace("\v", "<text:line-break/>");
+            int n = (int)r.Item2 & 7;
+            return n == 0 ? text : "<text:span text:style-name=\"T" + n + "\">" + text + "</text:span>";
         }
 
         private static void Entry(ZipArchive zip, string name, string content, CompressionLevel level)

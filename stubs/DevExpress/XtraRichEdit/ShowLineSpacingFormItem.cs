@@ -1,5 +1,7 @@
 // Stand-in for DevExpress (not served by any registry here): the Paragraph bar item and its form.
+using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 
@@ -28,6 +30,7 @@ namespace DevExpress.XtraRichEdit.UI
                 if (form.ShowDialog(box.FindForm()) != DialogResult.OK) return;
                 box.SelectionAlignment = (HorizontalAlignment)align.SelectedItem;
                 box.Modified = true;
+                typeof(Control).GetMethod("OnTextChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
             }
         }
     }

@@ -84,7 +84,7 @@ namespace DevExpress.XtraRichEdit.API.Native
         internal Document(RichTextBox box)
         {
             Box = box;
-            GetRtf = () => DocumentFiles.FixMonoRtf(Box.Rtf);
+            GetRtf = () => DocumentFiles.FixMonoRtf(Box, Box.Rtf);
             SetRtf = rtf => { Box.Rtf = rtf; DocumentFiles.TrimLastPar(Box); };
         }
 
