@@ -53,7 +53,7 @@ namespace DevExpress.XtraBars
 
         internal Control CreateLinkControl()
         {
-            var button = new CheckBox { Appearance = Appearance.Button, AutoCheck = false, TextAlign = ContentAlignment.MiddleCenter, FlatStyle = FlatStyle.Flat };
+            var button = new BarButtonBox { Appearance = Appearance.Button, AutoCheck = false, TextAlign = ContentAlignment.MiddleCenter, FlatStyle = FlatStyle.Flat };
             button.Click += (s, e) =>
             {
                 OnClick();
@@ -62,6 +62,11 @@ namespace DevExpress.XtraBars
             };
             return button;
         }
+    }
+
+    internal class BarButtonBox : CheckBox
+    {
+        public BarButtonBox() { SetStyle(ControlStyles.Selectable, false); }
     }
 
     public partial class BarButtonItem : BarItem

@@ -48,8 +48,7 @@ namespace DevExpress.XtraBars.Docking
 
         public DockPanel()
         {
-            var close = new Button { Text = "×", Dock = DockStyle.Right, Width = 22, FlatStyle = FlatStyle.Flat };
-            close.FlatAppearance.BorderSize = 0;
+            var close = new Label { Text = "×", Dock = DockStyle.Right, Width = 22, TextAlign = ContentAlignment.MiddleCenter };
             close.Click += (s, e) => Close();
             _caption.Controls.Add(close);
             Controls.Add(_caption);
@@ -62,6 +61,7 @@ namespace DevExpress.XtraBars.Docking
         public void Close()
         {
             if (DockManager != null && !DockManager.CanClose(this)) return;
+            if (ContainsFocus) FindForm()?.SelectNextControl((Parent as ContainerControl)?.ActiveControl, true, true, true, true);
             Parent?.Controls.Remove(this);
         }
 

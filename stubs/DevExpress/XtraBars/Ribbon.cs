@@ -27,22 +27,16 @@ namespace DevExpress.XtraBars.Ribbon
 
     public partial class RibbonControl : Control
     {
-        private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly TabControl _tabs = new RibbonTabs { Dock = DockStyle.Fill };
         private readonly Dictionary<Control, PopupMenu> _menus = new Dictionary<Control, PopupMenu>();
-        private Control _focusBeforePageChange;
 
         public RibbonControl()
         {
             Dock = DockStyle.Top;
             Height = 142;
             Controls.Add(_tabs);
-            _tabs.Deselecting += (s, a) => _focusBeforePageChange = FindForm()?.ActiveControl;
-            _tabs.SelectedIndexChanged += (s, a) =>
-            {
-                var form = FindForm();
-                if (form != null && _focusBeforePageChange != null && _focusBeforePageChange != _tabs && !_focusBeforePageChange.IsDisposed) form.ActiveControl = _focusBeforePageChange;
-                _focusBeforePageChange = null;
-            };
+            _tabs.Deselecting += (s, a) => _tabs.Enabled = false;
+            _tabs.Selecting += (s, a) => _tabs.Enabled = true;
             Items = new DXCollection<BarItem> { Added = i => i.Ribbon = this };
             Pages = new DXCollection<RibbonPage> { Added = p => { p.Ribbon = this; Sync(); }, Removed = p => Sync() };
         }
@@ -85,6 +79,11 @@ namespace DevExpress.XtraBars.Ribbon
             while (_tabs.TabPages.Count > want.Count) _tabs.TabPages.RemoveAt(want.Count);
             if (selected != null && want.Contains(selected)) _tabs.SelectedTab = selected;
         }
+    }
+
+    internal class RibbonTabs : TabControl
+    {
+        public RibbonTabs() { SetStyle(ControlStyles.Selectable, false); }
     }
 
     public partial class RibbonPage : Component
