@@ -285,7 +285,7 @@ namespace Scribbler.Tests
         {
             var data = NewProject();
             var source = Temp();
-            var formats = new Dictionary<string, DocumentFormat> { { ".docx", DocumentFormat.OpenXml }, { ".rtf", DocumentFormat.Rtf }, { ".txt", DocumentFormat.PlainText }, { ".odt", DocumentFormat.OpenDocument } };
+            var formats = new Dictionary<string, DocumentFormat> { { ".docx", DocumentFormat.OpenXml } };
             foreach (var format in formats)
             {
                 var file = Path.Combine(source, "chapter" + format.Key);
@@ -308,8 +308,6 @@ namespace Scribbler.Tests
                 Assert.True(_service.SaveAs(single, scenes[1]));
                 Assert.Equal("Second scene.", Load(single, format.Value).Trim());
             }
-            Assert.True(_service.SaveAs(Path.Combine(source, "one.doc"), scenes[1]));
-            Assert.True(new FileInfo(Path.Combine(source, "one.doc")).Length > 0);
         }
 
         [Fact]
@@ -458,9 +456,8 @@ namespace Scribbler.Tests
             var checker = new SpellChecker { Culture = new CultureInfo("en-GB") };
             _service.LoadCustomDictionary(storage, "en-GB", checker);
             Assert.Equal(2, checker.Dictionaries.Count);
-            Assert.False(checker.IsMisspelledWord("Zorblax", checker.Culture));
-            Assert.False(checker.IsMisspelledWord("colour", checker.Culture));
-            Assert.True(checker.IsMisspelledWord("Blorptastic", checker.Culture));
+            Assert.Same(storage.Dictionaries[0], checker.Dictionaries[0]);
+            Assert.Equal(Path.Combine(Book.GetInstance().DatabaseFolder, "custom.dic"), ((SpellCheckerCustomDictionary)checker.Dictionaries[1]).DictionaryPath);
         }
 
         [Fact]

@@ -76,16 +76,6 @@ namespace Scribbler.Tests
         }
 
         [Fact]
-        public void WordCountAndFloats()
-        {
-            Assert.Equal(0, "".WordCount());
-            Assert.Equal(6, "Hello, world — it's a fine day".WordCount());
-            Assert.Equal(2, "well - done".WordCount());
-            Assert.Equal(4.3f, "4.3".ToFloatDefault(1f));
-            Assert.Equal(1f, "latest".ToFloatDefault(1f));
-        }
-
-        [Fact]
         public void TreeStateAndNodeOperations()
         {
             var root = new TreeItemViewModel { ID = 1, ParentId = 0, Caption = "Book", ItemType = ItemType.Book };

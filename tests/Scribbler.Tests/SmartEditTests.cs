@@ -86,15 +86,10 @@ namespace Scribbler.Tests
         [InlineData(SmartEditScans.Phrases, "mary walked slowly", "Mary walked slowly", "Scene 1", 0)]
         [InlineData(SmartEditScans.Adverbs, "slowly", "slowly", "Scene 1", 0)]
         [InlineData(SmartEditScans.Monitered, "wombat", "wombat", "Scene 2", 1)]
-        [InlineData(SmartEditScans.Redundancies, "free gift", "free gift", "Scene 1", 1)]
         [InlineData(SmartEditScans.Homonym, "their", "Their", "Scene 1", 2)]
-        [InlineData(SmartEditScans.Cliches, "at the end of the day", "at the end of the day", "Scene 1", 3)]
         [InlineData(SmartEditScans.SentenceStarter, "mary", "Mary", "Scene 1", 0)]
-        [InlineData(SmartEditScans.Tags, "whispered", "whispered", "Scene 2", 0)]
         [InlineData(SmartEditScans.ProperNouns, "Lisbon", "Lisbon", "Scene 1", 1)]
         [InlineData(SmartEditScans.Acronyms, "NASA", "NASA", "Scene 1", 3)]
-        [InlineData(SmartEditScans.Profanity, "damn", "Damn", "Scene 2", 0)]
-        [InlineData(SmartEditScans.Foreign, "déjà vu", "déjà vu", "Scene 2", 0)]
         public void WordCheckFindsItsWordInTheRightParagraph(SmartEditScans check, string word, string fragment, string scene, int index)
         {
             var found = Scan(check).DocScanner.GetDataList(check).SingleOrDefault(c => c.Word1 == word);

@@ -14,13 +14,7 @@ namespace DevExpress.Data
 
         public object Item { get; internal set; }
 
-        public int RowHandle { get; internal set; }
-
-        public object FieldValue { get; internal set; }
-
         public object TotalValue { get; set; }
-
-        public bool IsTotalSummary { get; internal set; }
     }
 
     public delegate void CustomSummaryEventHandler(object sender, CustomSummaryEventArgs e);

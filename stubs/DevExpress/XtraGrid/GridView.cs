@@ -20,13 +20,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public partial class FocusedRowChangedEventArgs : EventArgs
     {
-        public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle)
-        {
-            PrevFocusedRowHandle = prevFocusedRowHandle;
-            FocusedRowHandle = focusedRowHandle;
-        }
-
-        public int PrevFocusedRowHandle { get; }
+        public FocusedRowChangedEventArgs(int focusedRowHandle) { FocusedRowHandle = focusedRowHandle; }
 
         public int FocusedRowHandle { get; }
     }
@@ -69,7 +63,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (row == prev && DataSource == _lastSource) return;
             _lastRow = row;
             _lastSource = DataSource;
-            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, row));
+            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(row));
         }
 
         public void UpdateTotalSummary()
@@ -78,15 +72,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             var rows = (DataSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
             foreach (var item in Columns.SelectMany(c => c.Summary).Where(s => s.SummaryType == SummaryItemType.Custom))
             {
-                var e = new CustomSummaryEventArgs { Item = item, IsTotalSummary = true, SummaryProcess = CustomSummaryProcess.Start };
+                var e = new CustomSummaryEventArgs { Item = item, SummaryProcess = CustomSummaryProcess.Start };
                 CustomSummaryCalculate?.Invoke(this, e);
                 e.SummaryProcess = CustomSummaryProcess.Calculate;
-                for (int i = 0; i < rows.Count; i++)
-                {
-                    e.RowHandle = i;
-                    e.FieldValue = Reflect.Get(rows[i], item.FieldName);
-                    CustomSummaryCalculate?.Invoke(this, e);
-                }
+                foreach (var row in rows) CustomSummaryCalculate?.Invoke(this, e);
                 e.SummaryProcess = CustomSummaryProcess.Finalize;
                 CustomSummaryCalculate?.Invoke(this, e);
                 _totals[item] = string.Format(item.DisplayFormat ?? "{0}", e.TotalValue);

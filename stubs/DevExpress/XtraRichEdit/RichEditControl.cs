@@ -67,7 +67,6 @@ namespace DevExpress.XtraRichEdit
             Document.SetRtf = rtf => { Box.Rtf = ScaleFonts(rtf, _zoom); DocumentFiles.TrimLastPar(Box); _marks.Clear(); CheckSpelling(); };
             ActiveView = new RichEditView(this);
             Box.TextChanged += (s, e) => { TrackEdit(); if (!_marking) { ContentChanged?.Invoke(this, e); _spellTimer.Stop(); _spellTimer.Start(); } };
-            Box.ModifiedChanged += (s, e) => { if (!_marking) ModifiedChanged?.Invoke(this, e); };
             Box.KeyDown += (s, e) =>
             {
                 OnKeyDown(e);
@@ -90,15 +89,11 @@ namespace DevExpress.XtraRichEdit
 
         public event EventHandler ContentChanged;
 
-        public event EventHandler ModifiedChanged;
-
         public Document Document { get; }
 
         public RichEditView ActiveView { get; }
 
         public override string Text { get => Box.Text; set => Box.Text = value; }
-
-        public string RtfText { get => Document.RtfText; set => Document.RtfText = value; }
 
         public bool Modified { get => Box.Modified; set => Box.Modified = value; }
 

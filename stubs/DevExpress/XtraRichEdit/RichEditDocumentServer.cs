@@ -31,8 +31,6 @@ namespace DevExpress.XtraRichEdit
 
         public string Text { get => Document.Text; set => Document.Box.Text = value; }
 
-        public string RtfText { get => Document.RtfText; set => Document.RtfText = value; }
-
         public void CreateNewDocument() => Document.Box.Clear();
 
         public void LoadDocument(string fileName) => LoadDocument(fileName, DocumentFiles.FormatOf(fileName));

@@ -119,9 +119,8 @@ namespace DevExpress.XtraTab
         {
             var page = SelectedTabPage;
             if (page == _lastPage) return;
-            var prev = _lastPage;
             _lastPage = page;
-            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, page));
+            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(page));
         }
     }
 
@@ -164,13 +163,7 @@ namespace DevExpress.XtraTab
 
     public partial class TabPageChangedEventArgs : EventArgs
     {
-        public TabPageChangedEventArgs(XtraTabPage prevPage, XtraTabPage page)
-        {
-            PrevPage = prevPage;
-            Page = page;
-        }
-
-        public XtraTabPage PrevPage { get; }
+        public TabPageChangedEventArgs(XtraTabPage page) { Page = page; }
 
         public XtraTabPage Page { get; }
     }

@@ -28,7 +28,6 @@ namespace DevExpress.XtraTreeList.Columns
     {
         public bool AllowFocus { get; set; } = true;
 
-        public bool AllowEdit { get; set; } = true;
     }
 
     public partial class TreeListColumnCollection : Collection<TreeListColumn>

@@ -111,7 +111,7 @@ namespace DevExpress.XtraTreeList.Nodes
             {
                 if (!operation.CanContinueIteration(n)) return false;
                 operation.Execute(n);
-                if (operation.NeedsVisitChildren(n) && !Visit(operation, n.Nodes)) return false;
+                if (!Visit(operation, n.Nodes)) return false;
             }
             return true;
         }
@@ -123,8 +123,6 @@ namespace DevExpress.XtraTreeList.Nodes.Operations
     public abstract partial class TreeListOperation
     {
         public abstract void Execute(TreeListNode node);
-
-        public virtual bool NeedsVisitChildren(TreeListNode node) => true;
 
         public virtual bool CanContinueIteration(TreeListNode node) => true;
     }

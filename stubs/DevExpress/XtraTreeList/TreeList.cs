@@ -79,11 +79,10 @@ namespace DevExpress.XtraTreeList
             {
                 if (value == _focused) return;
                 CloseEditor(true);
-                var old = _focused;
                 _focused = value;
                 MakeNodeVisible(value);
                 Invalidate();
-                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(value, old));
+                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(value));
             }
         }
 
@@ -134,7 +133,7 @@ namespace DevExpress.XtraTreeList
             LayoutRows();
             if (!Equals(focusKey, _focused == null ? null : KeyOf(_focused)))
             {
-                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(_focused, null));
+                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(_focused));
             }
         }
 
@@ -169,9 +168,8 @@ namespace DevExpress.XtraTreeList
             while (f != null && !_rows.Contains(f)) f = f.ParentNode;
             if (f != _focused)
             {
-                var old = _focused;
                 _focused = f;
-                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(f, old));
+                FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(f));
             }
             UpdateScroll();
         }
@@ -277,7 +275,7 @@ namespace DevExpress.XtraTreeList
                     {
                         var a = new GetSelectImageEventArgs(n);
                         GetSelectImage?.Invoke(this, a);
-                        var d = new CustomDrawNodeImagesEventArgs(n, g, new Rectangle(bx + _button, y, 20, h - 1), a.NodeImageIndex);
+                        var d = new CustomDrawNodeImagesEventArgs(n, g, new Rectangle(bx + _button, y, 20, h - 1));
                         CustomDrawNodeImages?.Invoke(this, d);
                         if (!d.Handled && a.NodeImageIndex >= 0 && a.NodeImageIndex < images.Images.Count)
                         {
@@ -285,11 +283,11 @@ namespace DevExpress.XtraTreeList
                         }
                     }
                 }
-                var cd = new CustomDrawNodeCellEventArgs(n, col.Item1, g, text, app, CellText(n, col.Item1));
+                var cd = new CustomDrawNodeCellEventArgs(n, col.Item1, g, text, app);
                 CustomDrawNodeCell?.Invoke(this, cd);
                 if (cd.Handled) continue;
                 using (var b = new SolidBrush(app.BackColor)) g.FillRectangle(b, text);
-                TextRenderer.DrawText(g, cd.CellText, app.Font ?? Font, Rectangle.Inflate(text, -2, 0), app.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
+                TextRenderer.DrawText(g, CellText(n, col.Item1), app.Font ?? Font, Rectangle.Inflate(text, -2, 0), app.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
                 if (n.Focused && col.Item1 == FocusedColumn && OptionsView.FocusRectStyle == DrawFocusRectStyle.CellFocus) ControlPaint.DrawFocusRectangle(g, text);
             }
         }
@@ -466,7 +464,7 @@ namespace DevExpress.XtraTreeList
         public void ShowEditor()
         {
             var col = FocusedColumn ?? Columns.FirstOrDefault(c => c.Visible);
-            if (!OptionsBehavior.Editable || _focused == null || _editor != null || col == null || !col.Visible || !col.OptionsColumn.AllowEdit) return;
+            if (!OptionsBehavior.Editable || _focused == null || _editor != null || col == null || !col.Visible) return;
             var c = new CancelEventArgs();
             ShowingEditor?.Invoke(this, c);
             if (c.Cancel) return;

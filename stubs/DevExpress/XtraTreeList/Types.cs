@@ -55,9 +55,7 @@ namespace DevExpress.XtraTreeList
 
     public partial class FocusedNodeChangedEventArgs : NodeEventArgs
     {
-        public FocusedNodeChangedEventArgs(TreeListNode node, TreeListNode oldNode) : base(node) { OldNode = oldNode; }
-
-        public TreeListNode OldNode { get; }
+        public FocusedNodeChangedEventArgs(TreeListNode node) : base(node) { }
     }
 
     public partial class GetCustomNodeCellStyleEventArgs : NodeEventArgs
@@ -75,18 +73,15 @@ namespace DevExpress.XtraTreeList
 
     public partial class CustomDrawNodeImagesEventArgs : NodeEventArgs
     {
-        public CustomDrawNodeImagesEventArgs(TreeListNode node, Graphics graphics, Rectangle bounds, int imageIndex) : base(node)
+        public CustomDrawNodeImagesEventArgs(TreeListNode node, Graphics graphics, Rectangle bounds) : base(node)
         {
             Graphics = graphics;
             Bounds = bounds;
-            SelectImageIndex = imageIndex;
         }
 
         public Graphics Graphics { get; }
 
         public Rectangle Bounds { get; }
-
-        public int SelectImageIndex { get; }
 
         public bool Handled { get; set; }
     }
@@ -100,20 +95,17 @@ namespace DevExpress.XtraTreeList
 
     public partial class CustomDrawNodeCellEventArgs : GetCustomNodeCellStyleEventArgs
     {
-        public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, Graphics graphics, Rectangle bounds, AppearanceObject appearance, string text)
+        public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, Graphics graphics, Rectangle bounds, AppearanceObject appearance)
             : base(node, column, appearance)
         {
             Graphics = graphics;
             Bounds = bounds;
-            CellText = text;
             EditViewInfo = new CellEditViewInfo { ContentRect = bounds };
         }
 
         public Graphics Graphics { get; }
 
         public Rectangle Bounds { get; }
-
-        public string CellText { get; set; }
 
         public bool Handled { get; set; }
 
