@@ -65,10 +65,6 @@ namespace Core.Engine
         public void FlushFromResults(CountStruct cs, ref List<CountStruct> list)
         {
             list.Remove(cs);
-            foreach (var data in _lists.Values)
-            {
-                data.Remove(cs);
-            }
         }
 
         internal void Scan(IEnumerable<ISmartParagraph> paragraphs, ICollection<SmartEditScans> checks, ProjectFiles files, PunctuationValidator punctuation)

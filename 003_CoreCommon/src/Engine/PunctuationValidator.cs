@@ -39,7 +39,7 @@ namespace Core.Engine
             {
                 if (Rules[i].Pattern.IsMatch(scanText))
                 {
-                    PunctuationResultsList[i].Results.Add(new PunctuationObj { Paragraph = sentence.Paragraph, Sentence = sentence });
+                    PunctuationResultsList[i].Results.Add(new PunctuationObj { Sentence = sentence });
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace Core.Engine
 
     public class PunctuationObj
     {
-        public ISmartParagraph Paragraph { get; set; }
+        public ISmartParagraph Paragraph => Sentence.Paragraph;
 
         public Sentence Sentence { get; set; }
 

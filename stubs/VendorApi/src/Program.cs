@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Threading;
 using Atomic.Api;
 using Atomic.Api.Models;
 using Newtonsoft.Json;
@@ -25,26 +24,16 @@ namespace VendorApi
                     case "--smartedit": ConstantValues.SmartEditCurrentVersion = args[i + 1]; break;
                 }
             }
-            var listener = Start(port);
-            Console.WriteLine("VendorApi listening on http://127.0.0.1:{0}/ (Atomic Scribbler {1}, SmartEdit {2})", port,
-                ConstantValues.AtomicSribblerCurrentVersion, ConstantValues.SmartEditCurrentVersion);
-            Thread.Sleep(Timeout.Infinite);
-        }
-
-        public static HttpListener Start(int port)
-        {
             var listener = new HttpListener();
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
             listener.Start();
-            new Thread(() =>
+            Console.WriteLine("VendorApi listening on http://127.0.0.1:{0}/ (Atomic Scribbler {1}, SmartEdit {2})", port,
+                ConstantValues.AtomicSribblerCurrentVersion, ConstantValues.SmartEditCurrentVersion);
+            while (true)
             {
-                while (listener.IsListening)
-                {
-                    try { Answer(listener.GetContext()); }
-                    catch (Exception ex) { if (listener.IsListening) Console.WriteLine(ex.Message); }
-                }
-            }) { IsBackground = true }.Start();
-            return listener;
+                try { Answer(listener.GetContext()); }
+                catch (Exception ex) { Console.WriteLine(ex.Message); }
+            }
         }
 
         private static void Answer(HttpListenerContext context)
