@@ -20,8 +20,6 @@ using Scribbler.Code.Interfaces;
 
 namespace AtomicService.Implementation
 {
-    using DocumentFormat = DevExpress.XtraRichEdit.DocumentFormat;
-
     public class BookService : IBookService
     {
         private const string RecentItems = "RecentItems";
@@ -775,7 +773,7 @@ namespace AtomicService.Implementation
 
         public InformationModel GetTotalWordCount(IList<TreeItemViewModel> scenesList)
         {
-            var texts = scenesList.Where(i => i.ItemType == ItemType.Scene).ToList().Select(i => LoadText(GetFileName(i))).ToList();
+            var texts = scenesList.Where(i => i.ItemType == ItemType.Scene).Select(i => LoadText(GetFileName(i))).ToList();
             return new InformationModel
             {
                 WordCount = texts.Sum(t => (long)t.WordCount()), CharacterCount = texts.Sum(t => (long)t.Length)
