@@ -54,7 +54,6 @@ namespace DevExpress.XtraRichEdit
         private bool _marking;
         private float _zoom = 1f;
         private int _checkedLength;
-        private static readonly FieldInfo DocField = typeof(TextBoxBase).GetField("document", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public RichEditControl()
         {
@@ -110,7 +109,6 @@ namespace DevExpress.XtraRichEdit
         public void LoadDocument(string fileName, DocumentFormat format)
         {
             DocumentFiles.Load(Document, fileName, format);
-            CheckSpelling();
             Box.Modified = false;
         }
 
@@ -154,13 +152,10 @@ namespace DevExpress.XtraRichEdit
                 _zoom = value;
                 _marking = true;
                 OnFontChanged(EventArgs.Empty);
-                Box.Rtf = ScaleFonts(rtf, _zoom);
-                DocumentFiles.TrimLastPar(Box);
+                Document.SetRtf(rtf);
                 Box.Select(start, length);
                 Box.Modified = modified;
                 _marking = false;
-                _marks.Clear();
-                CheckSpelling();
                 LayoutPage();
             }
         }
@@ -199,7 +194,7 @@ namespace DevExpress.XtraRichEdit
 
         private void Recalc(bool suspend)
         {
-            var doc = DocField?.GetValue(Box);
+            var doc = DocumentFiles.DocField?.GetValue(Box);
             doc?.GetType().GetMethod(suspend ? "SuspendRecalc" : "ResumeRecalc", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(doc, suspend ? null : new object[] { true });
         }
 
@@ -281,7 +276,7 @@ namespace DevExpress.XtraRichEdit
             if (e.Button != MouseButtons.Right || SpellChecker == null || SpellChecker.SpellCheckMode != SpellCheckMode.AsYouType)
                 return;
             int at = Box.GetCharIndexFromPosition(e.Location);
-            foreach (Match m in Regex.Matches(Box.Text, @"[\p{L}\p{M}\p{N}_]+(?:['’][\p{L}\p{M}]+)*"))
+            foreach (Match m in SpellChecker.WordRx.Matches(Box.Text))
             {
                 if (at < m.Index || at >= m.Index + m.Length || !SpellChecker.IsMisspelledWord(m.Value, SpellChecker.Culture))
                     continue;

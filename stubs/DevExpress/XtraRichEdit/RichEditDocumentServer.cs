@@ -49,6 +49,7 @@ namespace DevExpress.XtraRichEdit
         private const string OdtStyle = "urn:oasis:names:tc:opendocument:xmlns:style:1.0";
         private const string OdtFo = "urn:oasis:names:tc:opendocument:xmlns:xsl-fo-compatible:1.0";
         private const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        internal static readonly FieldInfo DocField = typeof(TextBoxBase).GetField("document", Members);
 
         internal static readonly Font DocumentFont = new Font("Times New Roman", 12f);
 
@@ -85,7 +86,7 @@ namespace DevExpress.XtraRichEdit
 
         private static List<Tuple<HorizontalAlignment, List<TextRun>>> Paragraphs(RichTextBox box)
         {
-            var doc = typeof(TextBoxBase).GetField("document", Members).GetValue(box);
+            var doc = DocField.GetValue(box);
             var paras = new List<Tuple<HorizontalAlignment, List<TextRun>>>();
             bool start = true;
             for (int i = 1; i <= (int)Get(doc, "Lines"); i++)
@@ -245,11 +246,10 @@ namespace DevExpress.XtraRichEdit
         {
             if (format == DocumentFormat.Undefined)
                 format = FormatOf(fileName);
-            var paras = doc.Text.Split('\n');
             switch (format)
             {
                 case DocumentFormat.PlainText:
-                    File.WriteAllText(fileName, string.Join(Environment.NewLine, paras));
+                    File.WriteAllText(fileName, doc.Text.Replace("\n", Environment.NewLine));
                     break;
                 case DocumentFormat.Rtf:
                 case DocumentFormat.Doc:

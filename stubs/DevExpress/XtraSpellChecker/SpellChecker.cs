@@ -124,7 +124,7 @@ namespace DevExpress.XtraSpellChecker
 
     public partial class SpellChecker : Component
     {
-        private static readonly Regex WordRx = new Regex(@"[\p{L}\p{M}\p{N}_]+(?:['’][\p{L}\p{M}]+)*");
+        internal static readonly Regex WordRx = new Regex(@"[\p{L}\p{M}\p{N}_]+(?:['’][\p{L}\p{M}]+)*");
         private static readonly Regex UriRx = new Regex(@"\b(?:[a-z][a-z0-9+.-]*://|www\.)\S*[\w/]", RegexOptions.IgnoreCase);
         private static readonly Regex EmailRx = new Regex(@"[\w.+-]+@[\w-]+(?:\.[\w-]+)+");
         internal static event EventHandler Changed;
@@ -158,13 +158,13 @@ namespace DevExpress.XtraSpellChecker
                     form.ShowDialog();
         }
 
-        private IEnumerable<SpellCheckerDictionaryBase> DictionariesFor(CultureInfo culture)
+        internal List<SpellCheckerDictionaryBase> AllDictionaries()
         {
-            List<SpellCheckerDictionaryBase> all;
             lock (SharedDictionaryStorage.All)
-                all = SharedDictionaryStorage.All.SelectMany(s => s.Dictionaries).Concat(Dictionaries).ToList();
-            return all.Where(d => d.Culture != null && d.Culture.Name == (culture ?? Culture).Name);
+                return SharedDictionaryStorage.All.SelectMany(s => s.Dictionaries).Concat(Dictionaries).ToList();
         }
+
+        private IEnumerable<SpellCheckerDictionaryBase> DictionariesFor(CultureInfo culture) => AllDictionaries().Where(d => d.Culture != null && d.Culture.Name == (culture ?? Culture).Name);
 
         private static bool On(DefaultBoolean b) => b != DefaultBoolean.False;
 

@@ -14,7 +14,6 @@ namespace DevExpress.XtraTab
         private static readonly FieldInfo SelectedIndexField = typeof(TabControl).GetField("selected_index", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly MethodInfo RedrawMethod = typeof(TabControl).GetMethod("Redraw", BindingFlags.NonPublic | BindingFlags.Instance);
         private bool _syncing;
-        private int _updating;
         private DefaultBoolean _showTabHeader = DefaultBoolean.Default;
         private XtraTabPage _lastPage;
 
@@ -59,18 +58,9 @@ namespace DevExpress.XtraTab
 
         public override Rectangle DisplayRectangle => _showTabHeader == DefaultBoolean.False ? ClientRectangle : base.DisplayRectangle;
 
-        public void BeginUpdate()
-        {
-            _updating++;
-            SuspendLayout();
-        }
+        public void BeginUpdate() => SuspendLayout();
 
-        public void EndUpdate()
-        {
-            if (_updating == 0) return;
-            _updating--;
-            ResumeLayout();
-        }
+        public void EndUpdate() => ResumeLayout();
 
         public XtraTabHitInfo CalcHitInfo(Point point)
         {

@@ -51,7 +51,7 @@ namespace DevExpress.XtraSpellChecker.Forms
                 panel.Controls.Add(boxes[i]);
             }
 
-            _cultures = SharedDictionaryStorage.All.SelectMany(s => s.Dictionaries).Concat(checker.Dictionaries).OfType<HunspellDictionary>()
+            _cultures = checker.AllDictionaries().OfType<HunspellDictionary>()
                 .Select(d => d.Culture).Concat(new[] { checker.Culture }).Where(c => c != null).GroupBy(c => c.Name).Select(g => g.First()).ToArray();
             cbLanguage = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(20, 30), Width = 330 };
             cbLanguage.Items.AddRange(_cultures.Select(c => (object)c.DisplayName).ToArray());
