@@ -192,6 +192,7 @@ namespace Scribbler.Forms {
                 _settingsService.SaveAppSettings(settings);
                 WordProcessorHelper.SmartQuotes = settings.SmartQuotes;
                 WordProcessorHelper.EmDashes = settings.EmDashes;
+                WordProcessorHelper.Ellipses = settings.Ellipses;
 
                 _wpPages.UpdateFont(settings.DefaultFont, settings.DefaultFontSize);
                 _notePanels.UpdateFont(settings.DefaultFontNotes, settings.DefaultFontSizeNotes);

@@ -155,13 +155,11 @@ namespace Scribbler.Code
                 return;
             }
             _pages.Remove(page);
-            var selected = _tabControl.SelectedTabPage;
-            _tabControl.SelectedTabPage = _tabControl.TabPages.FirstOrDefault(p => p != page.TabPage && p.PageVisible);
-            _tabControl.TabPages.Remove(page.TabPage);
-            if (selected != page.TabPage)
+            if (_tabControl.SelectedTabPage == page.TabPage)
             {
-                _tabControl.SelectedTabPage = selected;
+                _tabControl.SelectedTabPage = _tabControl.TabPages.FirstOrDefault(p => p != page.TabPage && p.PageVisible);
             }
+            _tabControl.TabPages.Remove(page.TabPage);
             if (ActivePage == page)
             {
                 ActivePage = GetPage(_tabControl.SelectedTabPage);

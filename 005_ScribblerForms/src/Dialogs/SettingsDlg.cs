@@ -63,7 +63,6 @@ namespace Scribbler.Forms
             _settings.AutoBackup = autoBackupCheck.Checked;
             _settings.AutoBackupLocation = backupFolderEdit.Text;
             _settings.CheckForUpdates = checkUpdatesCheck.Checked;
-            WordProcessorHelper.Ellipses = _settings.Ellipses;
             DialogResult = DialogResult.OK;
         }
 
