@@ -1,6 +1,5 @@
 // Stand-in for DevExpress (not served by any registry here): the grid's views and columns.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -59,8 +58,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         internal void RaiseFocusedRowChanged()
         {
-            int row = FocusedRowHandle, prev = _lastRow;
-            if (row == prev && DataSource == _lastSource) return;
+            int row = FocusedRowHandle;
+            if (row == _lastRow && DataSource == _lastSource) return;
             _lastRow = row;
             _lastSource = DataSource;
             FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(row));
@@ -69,13 +68,10 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void UpdateTotalSummary()
         {
             _totals.Clear();
-            var rows = (DataSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
             foreach (var item in Columns.SelectMany(c => c.Summary).Where(s => s.SummaryType == SummaryItemType.Custom))
             {
                 var e = new CustomSummaryEventArgs { Item = item, SummaryProcess = CustomSummaryProcess.Start };
                 CustomSummaryCalculate?.Invoke(this, e);
-                e.SummaryProcess = CustomSummaryProcess.Calculate;
-                foreach (var row in rows) CustomSummaryCalculate?.Invoke(this, e);
                 e.SummaryProcess = CustomSummaryProcess.Finalize;
                 CustomSummaryCalculate?.Invoke(this, e);
                 _totals[item] = string.Format(item.DisplayFormat ?? "{0}", e.TotalValue);
