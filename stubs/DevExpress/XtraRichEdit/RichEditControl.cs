@@ -45,6 +45,7 @@ namespace DevExpress.XtraRichEdit
     public partial class RichEditControl : ContainerControl
     {
         private static readonly Color MarkColor = Color.FromArgb(255, 0, 1);
+        private static readonly Dictionary<Keys, FontStyle> StyleKeys = new Dictionary<Keys, FontStyle> { [Keys.Control | Keys.B] = FontStyle.Bold, [Keys.Control | Keys.I] = FontStyle.Italic, [Keys.Control | Keys.U] = FontStyle.Underline };
         internal readonly RichTextBox Box;
         private readonly Panel _page = new Panel { BackColor = Color.White };
         private readonly Timer _spellTimer = new Timer { Interval = 400 };
@@ -54,6 +55,9 @@ namespace DevExpress.XtraRichEdit
         private bool _marking;
         private float _zoom = 1f;
         private int _checkedLength;
+        private Font _typingFont;
+        private int _typingAt;
+        private int _typingRun;
 
         public RichEditControl()
         {
@@ -69,14 +73,32 @@ namespace DevExpress.XtraRichEdit
             Box.KeyDown += (s, e) =>
             {
                 OnKeyDown(e);
-                if (!e.Handled && e.KeyData == (Keys.Control | Keys.F))
-                {
+                if (e.Handled)
+                    return;
+                if (e.KeyData == (Keys.Control | Keys.F))
                     ShowSearchForm();
-                    e.Handled = e.SuppressKeyPress = true;
-                }
+                else if (StyleKeys.TryGetValue(e.KeyData, out FontStyle style))
+                    ToggleStyle(style);
+                else
+                    return;
+                e.Handled = e.SuppressKeyPress = true;
             };
             Box.KeyUp += (s, e) => OnKeyUp(e);
-            Box.KeyPress += (s, e) => OnKeyPress(e);
+            Box.KeyPress += (s, e) =>
+            {
+                OnKeyPress(e);
+                Font font = _typingFont;
+                int at = Box.SelectionStart;
+                if (e.Handled || font == null || at != _typingAt || Box.SelectionLength > 0 || char.IsControl(e.KeyChar))
+                    return;
+                Box.SelectedText = e.KeyChar.ToString();
+                Box.Select(_typingRun, at + 1 - _typingRun);
+                Box.SelectionFont = font;
+                Box.Select(at + 1, 0);
+                _typingFont = font;
+                _typingAt = at + 1;
+                e.Handled = true;
+            };
             Box.MouseDown += (s, e) => OnMouseDown(e);
             Box.MouseUp += (s, e) => OnMouseUp(e);
             Box.MouseClick += (s, e) => OnMouseClick(e);
@@ -119,6 +141,14 @@ namespace DevExpress.XtraRichEdit
         }
 
         public void ScrollToCaret() => Box.ScrollToCaret();
+
+        protected override void OnEnter(EventArgs e)
+        {
+            if (IsHandleCreated)
+                BeginInvoke((Action)(() => { if (!IsDisposed) base.OnEnter(e); }));
+            else
+                base.OnEnter(e);
+        }
 
         protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); Box.Focus(); }
 
@@ -167,6 +197,37 @@ namespace DevExpress.XtraRichEdit
         {
             string rtf = Box.Rtf.Replace(@"\red255\green0\blue1;", @"\red0\green0\blue0;");
             return DocumentFiles.FixMonoRtf(Box, ScaleFonts(rtf, 1f / _zoom));
+        }
+
+        private void ToggleStyle(FontStyle style)
+        {
+            int start = Box.SelectionStart, end = start + Box.SelectionLength;
+            Font current = start == end && _typingFont != null && _typingAt == start ? _typingFont : Box.SelectionFont ?? Box.Font;
+            bool add = !current.Style.HasFlag(style);
+            Func<Font, Font> restyle = f => new Font(f, add ? f.Style | style : f.Style & ~style);
+            if (start == end)
+            {
+                _typingFont = restyle(current);
+                _typingAt = _typingRun = start;
+            }
+            _marking = true;
+            for (int from = start, to; from < end; from = to)
+            {
+                Box.Select(from, 1);
+                Font font = Box.SelectionFont;
+                for (to = from + 1; to < end; to++)
+                {
+                    Box.Select(to, 1);
+                    if (!font.Equals(Box.SelectionFont))
+                        break;
+                }
+                Box.Select(from, to - from);
+                Box.SelectionFont = restyle(font);
+            }
+            Box.Select(start, end - start);
+            _marking = false;
+            Box.Modified = true;
+            ContentChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void SpellingChanged(object sender, EventArgs e)
@@ -221,6 +282,7 @@ namespace DevExpress.XtraRichEdit
                 }
             }
             _lastText = t;
+            _typingFont = null;
         }
 
         private void CheckSpelling(int from, int to)
