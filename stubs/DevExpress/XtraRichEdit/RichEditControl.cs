@@ -210,7 +210,6 @@ namespace DevExpress.XtraRichEdit
                 _typingFont = restyle(current);
                 _typingAt = _typingRun = start;
             }
-            _marking = true;
             for (int from = start, to; from < end; from = to)
             {
                 Box.Select(from, 1);
@@ -225,7 +224,11 @@ namespace DevExpress.XtraRichEdit
                 Box.SelectionFont = restyle(font);
             }
             Box.Select(start, end - start);
-            _marking = false;
+            MarkChanged();
+        }
+
+        internal void MarkChanged()
+        {
             Box.Modified = true;
             ContentChanged?.Invoke(this, EventArgs.Empty);
         }

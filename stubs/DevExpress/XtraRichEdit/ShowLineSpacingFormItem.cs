@@ -1,7 +1,5 @@
 // Stand-in for DevExpress (not served by any registry here): the Paragraph bar item and its form.
-using System;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 
@@ -15,8 +13,9 @@ namespace DevExpress.XtraRichEdit.UI
 
         private void ShowForm()
         {
-            var box = Controller?.RichEditControl?.Box;
-            if (box == null) return;
+            var richEdit = Controller?.RichEditControl;
+            if (richEdit == null) return;
+            var box = richEdit.Box;
             using (var form = new Form { Text = "Paragraph", FormBorderStyle = FormBorderStyle.FixedDialog, ClientSize = new Size(280, 90), StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
             {
                 var align = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(140, 10), Width = 120 };
@@ -29,8 +28,7 @@ namespace DevExpress.XtraRichEdit.UI
                 form.CancelButton = cancel;
                 if (form.ShowDialog(box.FindForm()) != DialogResult.OK) return;
                 box.SelectionAlignment = (HorizontalAlignment)align.SelectedItem;
-                box.Modified = true;
-                typeof(Control).GetMethod("OnTextChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+                richEdit.MarkChanged();
             }
         }
     }

@@ -27,7 +27,6 @@ namespace DevExpress.XtraTreeList.Columns
     public partial class TreeListOptionsColumn
     {
         public bool AllowFocus { get; set; } = true;
-
     }
 
     public partial class TreeListColumnCollection : Collection<TreeListColumn>
