@@ -97,6 +97,7 @@ namespace Scribbler.Code
                 {
                     WordProcessorHelper.RichEditBarController.RichEditControl = richEdit;
                 }
+                form.DoEnable();
                 form.SwitchRibbon(SwitchRibbonAction.WordProcessor, page);
                 form.MakeMeActive(item);
             };

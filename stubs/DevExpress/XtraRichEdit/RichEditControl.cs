@@ -142,14 +142,6 @@ namespace DevExpress.XtraRichEdit
 
         public void ScrollToCaret() => Box.ScrollToCaret();
 
-        protected override void OnEnter(EventArgs e)
-        {
-            if (IsHandleCreated)
-                BeginInvoke((Action)(() => { if (!IsDisposed) base.OnEnter(e); }));
-            else
-                base.OnEnter(e);
-        }
-
         protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); Box.Focus(); }
 
         protected override void OnFontChanged(EventArgs e) { base.OnFontChanged(e); Box.Font = new Font(Font.FontFamily, Font.Size * _zoom, Font.Style); }
