@@ -294,20 +294,23 @@ namespace DevExpress.XtraRichEdit
                 to = Math.Min(to, text.Length);
                 from = Math.Min(from, to);
                 var errors = new HashSet<Tuple<int, int>>(check ? SpellChecker.Check(text.Substring(from, to - from)).Select(e => Tuple.Create(from + e.Item1, e.Item2)) : new Tuple<int, int>[0]);
-                var changes = new List<Tuple<int, int, Color>>();
-                for (int i = _marks.Count - 1; i >= 0; i--)
-                {
-                    int[] m = _marks[i];
-                    if (m[0] + m[1] < from || m[0] > to || errors.Remove(Tuple.Create(m[0], m[1])))
-                        continue;
-                    changes.Add(Tuple.Create(m[0], Math.Min(m[1], text.Length - m[0]), Box.ForeColor));
-                    _marks.RemoveAt(i);
-                }
-                foreach (var e in errors)
-                {
-                    changes.Add(Tuple.Create(e.Item1, e.Item2, MarkColor));
-                    _marks.Add(new[] { e.Item1, e.Item2 });
-                }
+                _marks.RemoveAll(m => m[0] + m[1] >= from && m[0] <= to);
+                _marks.AddRange(errors.Select(e => new[] { e.Item1, e.Item2 }));
+                var red = new List<int[]>();
+                var doc = DocumentFiles.DocField.GetValue(Box);
+                for (int i = Box.GetLineFromCharIndex(from), at; (at = Box.GetFirstCharIndexFromLine(i)) >= 0 && at <= to; i++)
+                    for (var tag = DocumentFiles.Get(doc.GetType().GetMethod("GetLine", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(doc, new object[] { i + 1 }), "tags"); tag != null; tag = DocumentFiles.Get(tag, "Next"))
+                    {
+                        int a = at + (int)DocumentFiles.Get(tag, "Start") - 1, n = Math.Min((int)DocumentFiles.Get(tag, "Length"), text.Length - a);
+                        if (n <= 0 || ((Color)DocumentFiles.Get(tag, "Color")).ToArgb() != MarkColor.ToArgb())
+                            continue;
+                        if (red.Count > 0 && red[red.Count - 1][0] + red[red.Count - 1][1] == a)
+                            red[red.Count - 1][1] += n;
+                        else
+                            red.Add(new[] { a, n });
+                    }
+                var changes = red.Where(r => !errors.Remove(Tuple.Create(r[0], r[1]))).Select(r => Tuple.Create(r[0], r[1], Box.ForeColor)).ToList();
+                changes.AddRange(errors.Select(e => Tuple.Create(e.Item1, e.Item2, MarkColor)));
                 if (changes.Count > 0)
                 {
                     Recalc(true);

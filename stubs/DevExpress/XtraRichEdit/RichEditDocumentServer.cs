@@ -82,7 +82,7 @@ namespace DevExpress.XtraRichEdit
             return m.Value;
         });
 
-        private static object Get(object o, string name) => o.GetType().GetField(name, Members)?.GetValue(o) ?? o.GetType().GetProperty(name, Members)?.GetValue(o);
+        internal static object Get(object o, string name) => o.GetType().GetField(name, Members)?.GetValue(o) ?? o.GetType().GetProperty(name, Members)?.GetValue(o);
 
         private static List<Tuple<HorizontalAlignment, List<TextRun>>> Paragraphs(RichTextBox box)
         {
