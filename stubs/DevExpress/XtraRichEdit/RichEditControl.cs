@@ -50,8 +50,6 @@ namespace DevExpress.XtraRichEdit
         private readonly Panel _page = new Panel { BackColor = Color.White };
         private readonly Timer _spellTimer = new Timer { Interval = 400 };
         private RichEditViewType _viewType = RichEditViewType.PrintLayout;
-        private readonly List<int[]> _marks = new List<int[]>();
-        private string _lastText = "";
         private bool _marking;
         private float _zoom = 1f;
         private int _checkedLength;
@@ -67,9 +65,9 @@ namespace DevExpress.XtraRichEdit
             _ = Box.Handle;
             BackColor = Color.FromArgb(200, 200, 200);
             Document = new Document(Box) { GetRtf = CleanRtf };
-            Document.SetRtf = rtf => { Box.Rtf = ScaleFonts(rtf, _zoom); DocumentFiles.TrimLastPar(Box); _marks.Clear(); CheckSpelling(); };
+            Document.SetRtf = rtf => { Box.Rtf = ScaleFonts(rtf, _zoom); DocumentFiles.TrimLastPar(Box); CheckSpelling(); };
             ActiveView = new RichEditView(this);
-            Box.TextChanged += (s, e) => { TrackEdit(); if (!_marking) { ContentChanged?.Invoke(this, e); _spellTimer.Stop(); _spellTimer.Start(); } };
+            Box.TextChanged += (s, e) => { _typingFont = null; if (!_marking) { ContentChanged?.Invoke(this, e); _spellTimer.Stop(); _spellTimer.Start(); } };
             Box.KeyDown += (s, e) =>
             {
                 OnKeyDown(e);
@@ -254,37 +252,9 @@ namespace DevExpress.XtraRichEdit
             doc?.GetType().GetMethod(suspend ? "SuspendRecalc" : "ResumeRecalc", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(doc, suspend ? null : new object[] { true });
         }
 
-        private void TrackEdit()
-        {
-            string t = Box.Text, o = _lastText;
-            int p = 0, s = 0, max = Math.Min(t.Length, o.Length);
-            while (p < max && t[p] == o[p])
-                p++;
-            while (s < max - p && t[t.Length - 1 - s] == o[o.Length - 1 - s])
-                s++;
-            int removed = o.Length - p - s, inserted = t.Length - p - s;
-            foreach (var m in _marks)
-            {
-                int a = m[0], b = m[0] + m[1];
-                if (b < p || (b == p && inserted == 0))
-                    continue;
-                if (a >= p + removed)
-                    m[0] += inserted - removed;
-                else
-                {
-                    m[0] = Math.Min(a, p);
-                    m[1] = Math.Max(0, Math.Max(b + inserted - removed, p + inserted) - m[0]);
-                }
-            }
-            _lastText = t;
-            _typingFont = null;
-        }
-
         private void CheckSpelling(int from, int to)
         {
             bool check = SpellChecker != null && SpellChecker.SpellCheckMode == SpellCheckMode.AsYouType;
-            if (!check && _marks.Count == 0)
-                return;
             _marking = true;
             int start = Box.SelectionStart, length = Box.SelectionLength;
             bool modified = Box.Modified;
@@ -294,12 +264,10 @@ namespace DevExpress.XtraRichEdit
                 to = Math.Min(to, text.Length);
                 from = Math.Min(from, to);
                 var errors = new HashSet<Tuple<int, int>>(check ? SpellChecker.Check(text.Substring(from, to - from)).Select(e => Tuple.Create(from + e.Item1, e.Item2)) : new Tuple<int, int>[0]);
-                _marks.RemoveAll(m => m[0] + m[1] >= from && m[0] <= to);
-                _marks.AddRange(errors.Select(e => new[] { e.Item1, e.Item2 }));
                 var red = new List<int[]>();
                 var doc = DocumentFiles.DocField.GetValue(Box);
                 for (int i = Box.GetLineFromCharIndex(from), at; (at = Box.GetFirstCharIndexFromLine(i)) >= 0 && at <= to; i++)
-                    for (var tag = DocumentFiles.Get(doc.GetType().GetMethod("GetLine", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(doc, new object[] { i + 1 }), "tags"); tag != null; tag = DocumentFiles.Get(tag, "Next"))
+                    for (var tag = DocumentFiles.Get(DocumentFiles.GetLine(doc, i + 1), "tags"); tag != null; tag = DocumentFiles.Get(tag, "Next"))
                     {
                         int a = at + (int)DocumentFiles.Get(tag, "Start") - 1, n = Math.Min((int)DocumentFiles.Get(tag, "Length"), text.Length - a);
                         if (n <= 0 || ((Color)DocumentFiles.Get(tag, "Color")).ToArgb() != MarkColor.ToArgb())

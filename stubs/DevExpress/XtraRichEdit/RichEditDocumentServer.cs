@@ -84,6 +84,8 @@ namespace DevExpress.XtraRichEdit
 
         internal static object Get(object o, string name) => o.GetType().GetField(name, Members)?.GetValue(o) ?? o.GetType().GetProperty(name, Members)?.GetValue(o);
 
+        internal static object GetLine(object doc, int i) => doc.GetType().GetMethod("GetLine", Members).Invoke(doc, new object[] { i });
+
         private static List<Tuple<HorizontalAlignment, List<TextRun>>> Paragraphs(RichTextBox box)
         {
             var doc = DocField.GetValue(box);
@@ -91,7 +93,7 @@ namespace DevExpress.XtraRichEdit
             bool start = true;
             for (int i = 1; i <= (int)Get(doc, "Lines"); i++)
             {
-                var line = doc.GetType().GetMethod("GetLine", Members).Invoke(doc, new object[] { i });
+                var line = GetLine(doc, i);
                 if (start)
                     paras.Add(Tuple.Create((HorizontalAlignment)Get(line, "alignment"), new List<TextRun>()));
                 string text = Get(line, "text").ToString().TrimEnd('\r', '\n');
