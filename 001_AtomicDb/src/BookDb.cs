@@ -40,10 +40,14 @@ namespace AtomicDb
             var now = DateHelper.CurrentDateTimeUtc();
             return Transaction(c =>
             {
-                Command(c, "INSERT INTO MetaData (ItemType, Section, Status, UserDefinedName, Notes, DateCreated, DateModified) VALUES (@p0, @p1, 1, @p2, @p3, @p4, @p4)",
-                    (int)item.ItemType, (int)item.ItemSection, item.Caption, item.FileExtension ?? "", now).ExecuteNonQuery();
-                var id = Convert.ToInt32(Command(c, "SELECT last_insert_rowid()").ExecuteScalar());
-                Command(c, $"INSERT INTO {TreeTable(item.ItemSection)} (ItemId, ParentId, Position, Opened) VALUES (@p0, @p1, @p2, 1)", id, item.ParentId, item.TreePosition).ExecuteNonQuery();
+                NonQuery(c, "INSERT INTO MetaData (ItemType, Section, Status, UserDefinedName, Notes, DateCreated, DateModified) VALUES (@p0, @p1, 1, @p2, @p3, @p4, @p4)",
+                    (int)item.ItemType, (int)item.ItemSection, item.Caption, item.FileExtension ?? "", now);
+                int id;
+                using (var cmd = Command(c, "SELECT last_insert_rowid()"))
+                {
+                    id = Convert.ToInt32(cmd.ExecuteScalar());
+                }
+                NonQuery(c, $"INSERT INTO {TreeTable(item.ItemSection)} (ItemId, ParentId, Position, Opened) VALUES (@p0, @p1, @p2, 1)", id, item.ParentId, item.TreePosition);
                 return id;
             });
         }
@@ -70,21 +74,21 @@ namespace AtomicDb
 
         public void UpdateTree(ItemSection section, IEnumerable<ItemDataModel> items)
         {
-            Transaction(c => items.Sum(i => Command(c, $"UPDATE {TreeTable(section)} SET ParentId = @p0, Position = @p1, Opened = @p2 WHERE ItemId = @p3",
-                i.ParentId, i.TreePosition, i.TreeOpen ? 1 : 0, i.ItemId).ExecuteNonQuery()));
+            Transaction(c => items.Sum(i => NonQuery(c, $"UPDATE {TreeTable(section)} SET ParentId = @p0, Position = @p1, Opened = @p2 WHERE ItemId = @p3",
+                i.ParentId, i.TreePosition, i.TreeOpen ? 1 : 0, i.ItemId)));
         }
 
         public void MoveToSection(IEnumerable<ItemDataModel> items, ItemSection from, ItemSection to)
         {
-            Transaction(c => items.Sum(i => Command(c, $"DELETE FROM {TreeTable(from)} WHERE ItemId = @p0; UPDATE MetaData SET Section = @p1 WHERE ID = @p0; " +
+            Transaction(c => items.Sum(i => NonQuery(c, $"DELETE FROM {TreeTable(from)} WHERE ItemId = @p0; UPDATE MetaData SET Section = @p1 WHERE ID = @p0; " +
                 $"INSERT INTO {TreeTable(to)} (ItemId, ParentId, Position, Opened) VALUES (@p0, @p2, @p3, @p4)",
-                i.ItemId, (int)to, i.ParentId, i.TreePosition, i.TreeOpen ? 1 : 0).ExecuteNonQuery()));
+                i.ItemId, (int)to, i.ParentId, i.TreePosition, i.TreeOpen ? 1 : 0)));
         }
 
         public void Trash(IEnumerable<int> ids, ItemSection section)
         {
-            Transaction(c => ids.Sum(id => Command(c, $"UPDATE MetaData SET Status = 2, DateModified = @p1 WHERE ID = @p0; DELETE FROM {TreeTable(section)} WHERE ItemId = @p0",
-                id, DateHelper.CurrentDateTimeUtc()).ExecuteNonQuery()));
+            Transaction(c => ids.Sum(id => NonQuery(c, $"UPDATE MetaData SET Status = 2, DateModified = @p1 WHERE ID = @p0; DELETE FROM {TreeTable(section)} WHERE ItemId = @p0",
+                id, DateHelper.CurrentDateTimeUtc())));
         }
 
         public string GetMeta(string id)

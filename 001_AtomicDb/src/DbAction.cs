@@ -9,12 +9,18 @@ namespace AtomicDb
     {
         public int Execute(string sql, params object[] args)
         {
-            return Transaction(c => Command(c, sql, args).ExecuteNonQuery());
+            return Transaction(c => NonQuery(c, sql, args));
         }
 
         public object Scalar(string sql, params object[] args)
         {
-            return Transaction(c => Command(c, sql, args).ExecuteScalar());
+            return Transaction(c =>
+            {
+                using (var cmd = Command(c, sql, args))
+                {
+                    return cmd.ExecuteScalar();
+                }
+            });
         }
 
         public List<T> Query<T>(string sql, Func<IDataRecord, T> map, params object[] args)
@@ -22,7 +28,8 @@ namespace AtomicDb
             return Transaction(c =>
             {
                 var list = new List<T>();
-                using (var reader = Command(c, sql, args).ExecuteReader())
+                using (var cmd = Command(c, sql, args))
+                using (var reader = cmd.ExecuteReader())
                 {
                     while (reader.Read())
                     {
@@ -44,6 +51,14 @@ namespace AtomicDb
                     tr.Commit();
                     return result;
                 }
+            }
+        }
+
+        public static int NonQuery(SQLiteConnection cn, string sql, params object[] args)
+        {
+            using (var cmd = Command(cn, sql, args))
+            {
+                return cmd.ExecuteNonQuery();
             }
         }
 

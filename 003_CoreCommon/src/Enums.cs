@@ -185,7 +185,7 @@ namespace Core.Common
     public enum ItemStatus
     {
         Active = 1,
-        ReadOnly=2,
+        ReadOnly=3,
         Trash = 2
     }
 

@@ -32,7 +32,7 @@ namespace Core.Common
                             }
                         }
                     }
-                    File.AppendAllText(LogFileName(), string.Format("{0:u} {1}: {2}{3}", DateTime.Now, type, message, Environment.NewLine));
+                    File.AppendAllText(LogFileName(), string.Format("{0:u} {1}: {2}{3}", DateTime.UtcNow, type, message, Environment.NewLine));
                 }
             }
             catch (Exception)

@@ -19,11 +19,11 @@ namespace Atomic.Api
             {
                 if (!ConstantValues.SmartEditCurrentVersion.Equals(currentVersion))
                 {
-                    Double newCurrentVersion = Convert.ToDouble(currentVersion, System.Globalization.CultureInfo.InvariantCulture);
-                    Double oldCurrentVersion = Convert.ToDouble(ConstantValues.SmartEditCurrentVersion, System.Globalization.CultureInfo.InvariantCulture);
+                    Version newCurrentVersion = new Version(currentVersion);
+                    Version oldCurrentVersion = new Version(ConstantValues.SmartEditCurrentVersion);
 
                     //Check if the value is still the same for the first part of the version number
-                    if (((int)newCurrentVersion) < ((int)oldCurrentVersion))
+                    if (newCurrentVersion.Major < oldCurrentVersion.Major)
                     {
                         changed = VersionChange.Major;
                     }

@@ -410,10 +410,11 @@ namespace Scribbler.Forms
                     
                     var index = GetModelForTree(tree).IndexOf(ActiveSmartEditResultItem); 
                     var n = tree.FindNodeByID(index);
-                    while (n.ParentNode != null)
+                    var parentNode = n.ParentNode;
+                    while (parentNode != null)
                     {
-                        n.ParentNode.Expand();
-                        n = n.ParentNode;
+                        parentNode.Expand();
+                        parentNode = parentNode.ParentNode;
                     }
                     tree.MakeNodeVisible(n);
 
@@ -785,6 +786,7 @@ namespace Scribbler.Forms
                 LoadProjectFiles();
                 var dlg = new ListsDlg(ProjFiles, null);
                 dlg.ShowDialog();
+                dlg.Dispose();
             }
             catch (Exception ex)
             {
@@ -807,6 +809,7 @@ namespace Scribbler.Forms
                     }
 
                 }
+                dlg.Dispose();
             }
             catch (Exception ex)
             {
@@ -838,6 +841,7 @@ namespace Scribbler.Forms
                         treeListColumn23.Visible = Settings.ShowPhraseParagraphPosition;
                     }
                 }
+                dlg.Dispose();
             }
             catch (Exception ex)
             {
@@ -853,6 +857,7 @@ namespace Scribbler.Forms
                 // For some reason a extra pixelworth of moreinfo gets shown sometimes.  This will cover it up.
                 var newPen = new Pen(UserLookAndFeel.Default.SkinName == "Office 2016 Black" ? Color.FromArgb(106, 106, 106) : Color.FromArgb(171, 171, 171));
                 e.Graphics.DrawRectangle(newPen, new Rectangle(e.ClipRectangle.X, e.ClipRectangle.Y, e.ClipRectangle.Width, 1));
+                newPen.Dispose();
             }
             catch (Exception ex)
             {

@@ -191,6 +191,7 @@ namespace Scribbler.Forms
             if (!this.ExecuteNoteLoad(newNote, fileName))
             {
                 Logger.Log($"Unable to open note: {fileName}");
+                this._notePanels.CloseNote(item.ID);
                 return null;
             }
 

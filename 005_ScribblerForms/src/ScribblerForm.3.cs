@@ -257,6 +257,7 @@ namespace Scribbler.Forms
                 {
                     throw new Exception("Unable to start Project Manager");
                 }
+                proc.Dispose();
             }
             catch (Exception exc)
             {
@@ -598,6 +599,8 @@ namespace Scribbler.Forms
                         {
                             var parent = tree.FocusedNode.ParentNode;
                             var currentIndex = parent.Nodes.IndexOf(tree.FocusedNode);
+                            var siblings = parent.Nodes.Count;
+                            var parentItem = (TreeItemViewModel)tree.GetDataRecordByNode(parent);
                             GetStateObjectForTree(tree).SaveState();
                             List<TreeItemViewModel> listOfModel = _viewModel.ContentTree;
                             if (selectedItem.ItemSection == ItemSection.Fragments)
@@ -644,14 +647,14 @@ namespace Scribbler.Forms
                                 tree.RefreshDataSource();
                                 GetStateObjectForTree(tree).LoadState();
                                 tree.EndUpdate();
-                                if (parent.Nodes.Count > currentIndex)
+                                parent = GetNodeForItem(parentItem, tree);
+                                if (siblings > currentIndex)
                                 {
-                                    var parentItem = (TreeItemViewModel)tree.GetDataRecordByNode(parent);
-                                    if ((parent.Nodes.Count == currentIndex + 1) && (parent.Nodes.Count != 1))
+                                    if ((siblings == currentIndex + 1) && (siblings != 1))
                                     {
                                         tree.FocusedNode = parent.Nodes[currentIndex - 1];
                                     }
-                                    else if (parent.Nodes.Count == 1)
+                                    else if (siblings == 1)
                                     {
                                         tree.FocusedNode = parent;
                                     }

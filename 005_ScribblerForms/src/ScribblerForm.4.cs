@@ -251,7 +251,7 @@ namespace Scribbler.Forms {
                         
                         _bookService.BackupTo(folderBrowserDialog1.SelectedPath, false);
 
-                        if (folderBrowserDialog1.SelectedPath != settings.BrowseBookFolder)
+                        if (folderBrowserDialog1.SelectedPath != settings.BackupFolder)
                         {
                             settings.BackupFolder = folderBrowserDialog1.SelectedPath;
                             _settingsService.SaveAppSettings(settings);

@@ -101,7 +101,7 @@ namespace Scribbler.Forms
                     TreeList tree = (TreeList)sender;
                     Color c = GetRootColorForTree(tree, e.Node.Focused);
                     Color fc = GetRootFontColorForTree(tree, e.Node.Focused);
-                    e.Appearance.Font = new Font(e.Appearance.Font.FontFamily, 12);
+                    e.Appearance.Font = _rootNodeFont ?? (_rootNodeFont = new Font(e.Appearance.Font.FontFamily, 12));
                     e.Appearance.BackColor = c;
                     e.Appearance.ForeColor = fc;
                 }
@@ -120,6 +120,7 @@ namespace Scribbler.Forms
                     TreeList tree = (TreeList)sender;
                     SolidBrush brush = new SolidBrush(GetRootColorForTree(tree, e.Node.Focused));
                     e.Graphics.FillRectangle(brush, e.Bounds);
+                    brush.Dispose();
                     e.Handled = true;
                 }
             }
@@ -305,6 +306,7 @@ namespace Scribbler.Forms
             {
                 DoCheckForUpdates(false);
             }
+            aboutDlg.Dispose();
         }
         private TreeListNode GetNodeForItem(AtomicBiz.View_Models.TreeItemViewModel dataItem, TreeList tree)
         {
@@ -401,6 +403,7 @@ namespace Scribbler.Forms
                     node.ExpandAll();
                 }
             }
+            importForm.Dispose();
         }
 
         private void ImportDocumentClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -667,7 +670,7 @@ namespace Scribbler.Forms
                         DevExpress.XtraRichEdit.API.Native.Paragraph p = document.Paragraphs.Count > item.ParagraphId ? document.Paragraphs[item.ParagraphId] : null;
                         if (p != null)
                         {
-                            DevExpress.XtraRichEdit.API.Native.DocumentRange r = document.CreateRange(item.StartInParagraph, item.SearchValue.Length);
+                            DevExpress.XtraRichEdit.API.Native.DocumentRange r = document.CreateRange(p.Range.Start.ToInt() + item.StartInParagraph, item.SearchValue.Length);
                             document.CaretPosition = r.Start;
                             document.BeginUpdate();
                             // now select the text

@@ -94,7 +94,7 @@ namespace Scribbler.Forms
 								string tmpFile = string.Format("{0}\\{1}", importFolder, Path.GetFileName(fileName));
 								try
 								{
-									File.Copy(fileName, tmpFile);
+									File.Copy(fileName, tmpFile, true);
 									newTreeItem = _bookService.AddFile(ItemSection.Research, selectedTreeItem.ID, sortOrder, tmpFile);
 									File.Delete(tmpFile);
 								}
@@ -103,7 +103,7 @@ namespace Scribbler.Forms
 									Logger.LogException(ex, true);
 								}
 							}
-							if (newTreeItem != null)
+							if (newTreeItem != null && !model.Contains(newTreeItem))
 							{
 								model.Add(newTreeItem);
 								sortOrder++;
@@ -586,7 +586,7 @@ namespace Scribbler.Forms
 				{
 					DateTime dt = DateTime.Now;
 					DateTime eod = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
-					if (eod.Subtract(dt).Minutes < 10) // let's catch it up before midnight
+					if (eod.Subtract(dt).TotalMinutes < 10) // let's catch it up before midnight
 					{
 						Thread t = new Thread(new ThreadStart(DoDailyWordCount));
 						t.Start();

@@ -886,6 +886,7 @@ namespace Scribbler.Forms
 
         private void WordFocusedRowChanged()
         {
+            if (LocalObject == null) return;
             int rowIndex = gridView10.GetFocusedDataSourceRowIndex();
             Core.Engine.CountStruct counter = LocalObject.DocScanner.WordCounterList.GetItem(rowIndex);
             if (counter != null)

@@ -42,6 +42,7 @@ namespace Scribbler.Forms
         private List<SearchItemViewModel> _documentSearchResults, _fragmentsSearchResults, _researchSearchResults;
         private IList<DailyStatsViewModel> _DailyStats;
         private XtraTabPage _tabDragPage, _tabDragPreviousPage;
+        private System.Drawing.Font _rootNodeFont;
         private bool _stopSearch, _AddingItem, _appLoading, _fileLoading, _byPassCloseEvents, _nagClose, _projectAlreadyOpen;
         private bool _firstOpenDocument, _firstOpenFragments, _firstOpenResearch, _leftSectionClosedOnStart;
 

@@ -92,6 +92,7 @@ namespace Scribbler.Forms
             {
                 Logger.Log($"Unable to open project - {_atomicFile}", Logtype.Error);
                 XtraMessageBox.Show("Unable to open project.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                _byPassCloseEvents = true;
                 Close();
                 return;
             }
@@ -287,6 +288,10 @@ namespace Scribbler.Forms
 
             gridView1.UserCellPadding = new Padding(15, 3, 15, 3);
 
+            _docsTreeViewState = new TreeListViewState(treeListManuscript);
+            _fragsTreeViewState = new TreeListViewState(treeListFragments);
+            _researchTreeViewState = new TreeListViewState(treeListResearch);
+
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
@@ -396,10 +401,6 @@ namespace Scribbler.Forms
 
                 ActiveControl = treeListManuscript;
 
-                _docsTreeViewState = new TreeListViewState(treeListManuscript);
-                _fragsTreeViewState = new TreeListViewState(treeListFragments);
-                _researchTreeViewState = new TreeListViewState(treeListResearch);
-
                 pageFourBtn.Visibility = GeneralHelper.PageFourExists() ? BarItemVisibility.Always : BarItemVisibility.Never;
                 SetActivePage();
                 GetSettings();
@@ -429,17 +430,18 @@ namespace Scribbler.Forms
                     Settings.CheckForUpdatesNow = false;
                     DoCheckForUpdates(true);
                 }
-
-                Cursor.Current = Cursors.Default;
-
-                wordCountTimer.Enabled = true;
-                saveDocsTimer.Enabled = true;
             }
             catch (Exception ex)
             {
                 Logger.Log($"Unable to open previous file - {ex.Message}", Logtype.Error);
-                xtraTabControlWordProcessor.EndUpdate();
+                notesUserControl.Visible = true;
+                xtraTabControlRight.EndUpdate();
             }
+
+            Cursor.Current = Cursors.Default;
+
+            wordCountTimer.Enabled = true;
+            saveDocsTimer.Enabled = true;
 
             _appLoading = false;
             DoEnable();

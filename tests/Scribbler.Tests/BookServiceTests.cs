@@ -362,10 +362,12 @@ namespace Scribbler.Tests
             var hit = view.Results[0];
             Assert.Same(scene, hit.TreeItem);
             Assert.Equal(1, hit.ParagraphId);
+            Assert.Equal(4, hit.StartInParagraph);
             using (var server = new RichEditDocumentServer())
             {
                 server.LoadDocument(_service.GetFileName(scene), DocumentFormat.Rtf);
-                Assert.Equal("lantern", server.Document.GetText(server.Document.CreateRange(hit.StartInParagraph, hit.SearchValue.Length)));
+                var start = server.Document.Paragraphs[hit.ParagraphId].Range.Start.ToInt() + hit.StartInParagraph;
+                Assert.Equal("lantern", server.Document.GetText(server.Document.CreateRange(start, hit.SearchValue.Length)));
             }
 
             view = new SearchView();

@@ -74,7 +74,14 @@ namespace Core.Engine
                 MonitoredWords = Read(Path.Combine(Settings.DataFolder, SmartEditConst.MonitoredWordsFile));
                 foreach (var list in ExclusionFiles)
                 {
-                    Exclusions[list.Key] = new HashSet<string>(Read(Path.Combine(Settings.DataFolder, list.Value)), Comparer);
+                    try
+                    {
+                        Exclusions[list.Key] = new HashSet<string>(Read(Path.Combine(Settings.DataFolder, list.Value)), Comparer);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogException(ex);
+                    }
                 }
             }
             catch (Exception ex)

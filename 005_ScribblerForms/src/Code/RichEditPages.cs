@@ -106,8 +106,8 @@ namespace Scribbler.Code
         public static void SetDefaults(RichEditControl richEdit, string fontName, float fontSize, bool printLayout)
         {
             richEdit.Font = new Font(fontName, fontSize);
-            richEdit.ActiveView.ZoomFactor = WordProcessorHelper.ZoomFactor;
             richEdit.ActiveViewType = printLayout ? RichEditViewType.PrintLayout : RichEditViewType.Simple;
+            richEdit.ActiveView.ZoomFactor = WordProcessorHelper.ZoomFactor;
         }
     }
 
@@ -141,8 +141,8 @@ namespace Scribbler.Code
         {
             var page = new DocumentPage(item);
             page.RichEdit.SpellChecker = SpellChecker;
-            page.RichEdit.ActiveView.ZoomFactor = WordProcessorHelper.ZoomFactor;
             page.RichEdit.ActiveViewType = PrintLayout ? RichEditViewType.PrintLayout : RichEditViewType.Simple;
+            page.RichEdit.ActiveView.ZoomFactor = WordProcessorHelper.ZoomFactor;
             _pages.Add(page);
             _tabControl.TabPages.Add(page.TabPage);
             ActivePage = page;

@@ -118,9 +118,9 @@ namespace Scribbler.Code
             var result = word;
             if (UseAutoCorrect && AutoCorrectList.TryGetValue(word.ToLowerInvariant(), out var fixedWord))
             {
-                result = char.IsUpper(word[0]) ? char.ToUpper(fixedWord[0]) + fixedWord.Substring(1) : fixedWord;
+                result = char.IsUpper(word[0]) && fixedWord.Length > 0 ? char.ToUpper(fixedWord[0]) + fixedWord.Substring(1) : fixedWord;
             }
-            if (CapitaliseFirstLetter && char.IsLower(result[0]))
+            if (CapitaliseFirstLetter && result.Length > 0 && char.IsLower(result[0]))
             {
                 var start = Regex.Replace(before.Substring(0, match.Index), @"(^|[\s.!?])[""“‘'(]+$", "$1").TrimEnd(' ', '\t');
                 if (start.Length == 0 || ".!?\n\r".IndexOf(start[start.Length - 1]) >= 0)

@@ -101,6 +101,15 @@ namespace DevExpress.XtraEditors
     {
     }
 
+    public partial class MemoEdit : TextBox
+    {
+        public MemoEdit()
+        {
+            Multiline = true;
+            ScrollBars = ScrollBars.Vertical;
+        }
+    }
+
     public partial class ComboBoxEdit : ComboBox
     {
         public ComboBoxEdit() { Properties = new RepositoryItemComboBox(this); }

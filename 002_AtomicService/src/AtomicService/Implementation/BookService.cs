@@ -695,10 +695,10 @@ namespace AtomicService.Implementation
                     while (!stop && search.FindNext())
                     {
                         var start = search.CurrentResult.Start.ToInt();
-                        var p = doc.Paragraphs.FirstOrDefault(x => x.Range.Start.ToInt() <= start && start <= x.Range.End.ToInt());
+                        var p = doc.Paragraphs.FirstOrDefault(x => x.Range.Start.ToInt() <= start && start < x.Range.End.ToInt());
                         progressView.SearchResult(new SearchItemViewModel
                         {
-                            TreeItem = item, ParagraphId = p?.Index ?? 0, StartInParagraph = start, SearchValue = searchText, Text = p == null ? "" : doc.GetText(p.Range).Trim()
+                            TreeItem = item, ParagraphId = p?.Index ?? 0, StartInParagraph = start - (p?.Range.Start.ToInt() ?? 0), SearchValue = searchText, Text = p == null ? "" : doc.GetText(p.Range).Trim()
                         });
                     }
                 }
