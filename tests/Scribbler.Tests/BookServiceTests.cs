@@ -251,6 +251,8 @@ namespace Scribbler.Tests
             Assert.Equal(ItemType.File, pdf.ItemType);
             Assert.Equal(".pdf", _service.GetAllItems(ItemSection.Research).Single(i => i.ID == pdf.ID).FileExtension);
             Assert.Equal("%PDF-1.4", File.ReadAllText(_service.GetFileName(pdf)));
+            Assert.Null(_service.AddFile(ItemSection.Research, root.ID, 2, Path.Combine(source, "missing.pdf")));
+            Assert.DoesNotContain(_service.GetAllItems(ItemSection.Research), i => i.Caption == "missing");
 
             var mark = _service.AddBookMark(ItemSection.Research, "Site", root.ID, 2, "https://one.example/");
             Assert.Equal(ItemType.BookmarkExt, mark.ItemType);

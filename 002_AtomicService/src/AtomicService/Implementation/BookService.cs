@@ -132,6 +132,7 @@ namespace AtomicService.Implementation
             catch (Exception ex)
             {
                 Logger.LogException(ex);
+                Db.Trash(new[] { item.ID }, section);
                 return null;
             }
         }
