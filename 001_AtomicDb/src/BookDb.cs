@@ -42,11 +42,7 @@ namespace AtomicDb
             {
                 NonQuery(c, "INSERT INTO MetaData (ItemType, Section, Status, UserDefinedName, Notes, DateCreated, DateModified) VALUES (@p0, @p1, 1, @p2, @p3, @p4, @p4)",
                     (int)item.ItemType, (int)item.ItemSection, item.Caption, item.FileExtension ?? "", now);
-                int id;
-                using (var cmd = Command(c, "SELECT last_insert_rowid()"))
-                {
-                    id = Convert.ToInt32(cmd.ExecuteScalar());
-                }
+                var id = Convert.ToInt32(ScalarOf(c, "SELECT last_insert_rowid()"));
                 NonQuery(c, $"INSERT INTO {TreeTable(item.ItemSection)} (ItemId, ParentId, Position, Opened) VALUES (@p0, @p1, @p2, 1)", id, item.ParentId, item.TreePosition);
                 return id;
             });

@@ -14,13 +14,7 @@ namespace AtomicDb
 
         public object Scalar(string sql, params object[] args)
         {
-            return Transaction(c =>
-            {
-                using (var cmd = Command(c, sql, args))
-                {
-                    return cmd.ExecuteScalar();
-                }
-            });
+            return Transaction(c => ScalarOf(c, sql, args));
         }
 
         public List<T> Query<T>(string sql, Func<IDataRecord, T> map, params object[] args)
@@ -59,6 +53,14 @@ namespace AtomicDb
             using (var cmd = Command(cn, sql, args))
             {
                 return cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static object ScalarOf(SQLiteConnection cn, string sql, params object[] args)
+        {
+            using (var cmd = Command(cn, sql, args))
+            {
+                return cmd.ExecuteScalar();
             }
         }
 

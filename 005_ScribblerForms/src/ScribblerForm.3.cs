@@ -648,20 +648,17 @@ namespace Scribbler.Forms
                                 GetStateObjectForTree(tree).LoadState();
                                 tree.EndUpdate();
                                 parent = GetNodeForItem(parentItem, tree);
-                                if (siblings > currentIndex)
+                                if ((siblings == currentIndex + 1) && (siblings != 1))
                                 {
-                                    if ((siblings == currentIndex + 1) && (siblings != 1))
-                                    {
-                                        tree.FocusedNode = parent.Nodes[currentIndex - 1];
-                                    }
-                                    else if (siblings == 1)
-                                    {
-                                        tree.FocusedNode = parent;
-                                    }
-                                    else
-                                    {
-                                        tree.FocusedNode = parent.Nodes[currentIndex];
-                                    }
+                                    tree.FocusedNode = parent.Nodes[currentIndex - 1];
+                                }
+                                else if (siblings == 1)
+                                {
+                                    tree.FocusedNode = parent;
+                                }
+                                else
+                                {
+                                    tree.FocusedNode = parent.Nodes[currentIndex];
                                 }
                                 SetActivePage();
                             }
