@@ -19,7 +19,7 @@ namespace Atomic.Api
             {
                 if (!ConstantValues.SmartEditCurrentVersion.Equals(currentVersion))
                 {
-                    Version newCurrentVersion = new Version(currentVersion);
+                    Version newCurrentVersion = new Version(currentVersion.Contains(".") ? currentVersion : currentVersion + ".0");
                     Version oldCurrentVersion = new Version(ConstantValues.SmartEditCurrentVersion);
 
                     //Check if the value is still the same for the first part of the version number

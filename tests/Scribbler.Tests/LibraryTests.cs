@@ -55,6 +55,7 @@ namespace Scribbler.Tests
         [Theory]
         [InlineData("6.4", VersionChange.None)]
         [InlineData("5.9", VersionChange.Major)]
+        [InlineData("5", VersionChange.Major)]
         [InlineData("6.1", VersionChange.Minor)]
         [InlineData("7.0", VersionChange.Lower)]
         [InlineData("six", VersionChange.None)]
