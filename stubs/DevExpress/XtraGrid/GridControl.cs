@@ -21,13 +21,13 @@ namespace DevExpress.XtraGrid
         internal readonly Panel Footer = new Panel { Dock = DockStyle.Bottom, Height = 24, Visible = false };
         private object _dataSource;
         private BaseView _mainView;
-        internal bool Binding;
+        private bool _rebinding;
 
         public GridControl()
         {
             Controls.Add(Grid);
             Controls.Add(Footer);
-            Grid.CurrentCellChanged += (s, e) => { if (!Binding && IsHandleCreated) BeginInvoke((Action)(() => (MainView as GridView)?.RaiseFocusedRowChanged())); };
+            Grid.CurrentCellChanged += (s, e) => { if (!_rebinding && IsHandleCreated) BeginInvoke((Action)(() => (MainView as GridView)?.RaiseFocusedRowChanged())); };
             Grid.ColumnWidthChanged += (s, e) => Footer.Invalidate();
             Grid.Scroll += (s, e) => Footer.Invalidate();
             Footer.Paint += PaintFooter;
@@ -62,7 +62,7 @@ namespace DevExpress.XtraGrid
         {
             var view = MainView as GridView;
             int row = Grid.CurrentCell?.RowIndex ?? 0;
-            Binding = true;
+            _rebinding = true;
             try
             {
                 Grid.DataSource = null;
@@ -81,7 +81,7 @@ namespace DevExpress.XtraGrid
                 row = Math.Min(row, Grid.Rows.Count - 1);
                 if (row >= 0 && row < Grid.Rows.Count && Grid.ColumnCount > 0) Grid.CurrentCell = Grid.Rows[row].Cells[Grid.Columns.Cast<DataGridViewColumn>().First(c => c.Visible).Index];
             }
-            finally { Binding = false; }
+            finally { _rebinding = false; }
             Footer.Visible = view != null && view.OptionsView.ShowFooter;
             view?.UpdateTotalSummary();
             view?.RaiseFocusedRowChanged();

@@ -96,21 +96,21 @@ namespace DevExpress.XtraSpellChecker
 
     public partial class OptionsSpelling
     {
-        private readonly DefaultBoolean[] _v = { DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default };
+        private readonly DefaultBoolean[] _values = { DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default, DefaultBoolean.Default };
 
-        private DefaultBoolean Set(int i, DefaultBoolean value) { if (_v[i] != value) { _v[i] = value; SpellChecker.RaiseChanged(); } return value; }
+        private DefaultBoolean Set(int i, DefaultBoolean value) { if (_values[i] != value) { _values[i] = value; SpellChecker.RaiseChanged(); } return value; }
 
-        public DefaultBoolean IgnoreUpperCaseWords { get => _v[0]; set => Set(0, value); }
+        public DefaultBoolean IgnoreUpperCaseWords { get => _values[0]; set => Set(0, value); }
 
-        public DefaultBoolean IgnoreMixedCaseWords { get => _v[1]; set => Set(1, value); }
+        public DefaultBoolean IgnoreMixedCaseWords { get => _values[1]; set => Set(1, value); }
 
-        public DefaultBoolean IgnoreUri { get => _v[2]; set => Set(2, value); }
+        public DefaultBoolean IgnoreUri { get => _values[2]; set => Set(2, value); }
 
-        public DefaultBoolean IgnoreEmails { get => _v[3]; set => Set(3, value); }
+        public DefaultBoolean IgnoreEmails { get => _values[3]; set => Set(3, value); }
 
-        public DefaultBoolean IgnoreRepeatedWords { get => _v[4]; set => Set(4, value); }
+        public DefaultBoolean IgnoreRepeatedWords { get => _values[4]; set => Set(4, value); }
 
-        public DefaultBoolean IgnoreWordsWithNumbers { get => _v[5]; set => Set(5, value); }
+        public DefaultBoolean IgnoreWordsWithNumbers { get => _values[5]; set => Set(5, value); }
     }
 
     public partial class SpellCheckerFormsManager

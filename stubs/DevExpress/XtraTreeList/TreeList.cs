@@ -27,7 +27,7 @@ namespace DevExpress.XtraTreeList
         private TreeListNode _focused, _dragNode;
         private Point _downPt;
         private MouseButtons _downButton;
-        private int _top, _updates, _rowHeight = 20, _button;
+        private int _top, _updates, _rowHeight = 20, _buttonWidth;
         private TextBox _editor, _findBox;
 
         public TreeList()
@@ -128,7 +128,7 @@ namespace DevExpress.XtraTreeList
                 if (focusKey != null && focusKey.Equals(key)) focused = n;
             }
             _focused = focused ?? Nodes[0];
-            _button = _byId.Any(n => n.HasChildren) ? Indent : 0;
+            _buttonWidth = _byId.Any(n => n.HasChildren) ? Indent : 0;
             for (var p = _focused?.ParentNode; p != null; p = p.ParentNode) p.SetExpanded(true);
             LayoutRows();
             if (!Equals(focusKey, _focused == null ? null : KeyOf(_focused)))
@@ -221,7 +221,7 @@ namespace DevExpress.XtraTreeList
 
         private Rectangle TextRect(TreeListNode n, Tuple<TreeListColumn, int, int> col, int y, int h, bool first)
         {
-            int x = col.Item2 + (first ? n.Level * Indent + _button + (SelectImageList is ImageList ? 20 : 0) : 0);
+            int x = col.Item2 + (first ? n.Level * Indent + _buttonWidth + (SelectImageList is ImageList ? 20 : 0) : 0);
             return new Rectangle(x, y, Math.Max(10, col.Item2 + col.Item3 - x), h - 1);
         }
 
@@ -275,11 +275,11 @@ namespace DevExpress.XtraTreeList
                     {
                         var a = new GetSelectImageEventArgs(n);
                         GetSelectImage?.Invoke(this, a);
-                        var d = new CustomDrawNodeImagesEventArgs(n, g, new Rectangle(bx + _button, y, 20, h - 1));
+                        var d = new CustomDrawNodeImagesEventArgs(n, g, new Rectangle(bx + _buttonWidth, y, 20, h - 1));
                         CustomDrawNodeImages?.Invoke(this, d);
                         if (!d.Handled && a.NodeImageIndex >= 0 && a.NodeImageIndex < images.Images.Count)
                         {
-                            g.DrawImage(images.Images[a.NodeImageIndex], bx + _button + 2, y + (h - 16) / 2, 16, 16);
+                            g.DrawImage(images.Images[a.NodeImageIndex], bx + _buttonWidth + 2, y + (h - 16) / 2, 16, 16);
                         }
                     }
                 }
@@ -310,7 +310,7 @@ namespace DevExpress.XtraTreeList
             {
                 hit.Column = c.Item1;
                 int bx = c.Item2 + hit.Node.Level * Indent;
-                if (c == cols[0] && p.X < bx + _button) hit.HitInfoType = p.X >= bx && hit.Node.HasChildren ? HitInfoType.Button : HitInfoType.RowIndent;
+                if (c == cols[0] && p.X < bx + _buttonWidth) hit.HitInfoType = p.X >= bx && hit.Node.HasChildren ? HitInfoType.Button : HitInfoType.RowIndent;
             }
             return hit;
         }
