@@ -19,20 +19,20 @@ namespace Atomic.Api
             {
                 if (!ConstantValues.SmartEditCurrentVersion.Equals(currentVersion))
                 {
-                    Version newCurrentVersion = new Version(currentVersion.Contains(".") ? currentVersion : currentVersion + ".0");
-                    Version oldCurrentVersion = new Version(ConstantValues.SmartEditCurrentVersion);
+                    Version givenVersion = new Version(currentVersion.Contains(".") ? currentVersion : currentVersion + ".0");
+                    Version latestVersion = new Version(ConstantValues.SmartEditCurrentVersion);
 
                     //Check if the value is still the same for the first part of the version number
-                    if (newCurrentVersion.Major < oldCurrentVersion.Major)
+                    if (givenVersion.Major < latestVersion.Major)
                     {
                         changed = VersionChange.Major;
                     }
-                    else if (newCurrentVersion < oldCurrentVersion)
+                    else if (givenVersion < latestVersion)
                     {
                         changed = VersionChange.Minor;
                     }
 
-                    if (newCurrentVersion > oldCurrentVersion)
+                    if (givenVersion > latestVersion)
                     {
                         changed = VersionChange.Lower;
                     }

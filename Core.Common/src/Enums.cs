@@ -258,7 +258,7 @@ namespace Core.Common
 
         public const string SeAtomicSettingsFile = "sesettings.dat";
 
-        public const float SewVersionNumber = (float)6.4;
+        public const float SewVersionNumber = 6.4f;
         public const int SewMajorVersion = 6;
         public const int SewVersionUpgradeTo = 6;
         public const string SEWProductName = "SmartEditForWord";

@@ -1,5 +1,3 @@
-using Core.Common;
-
 namespace AtomicDb.Migrations
 {
     public class MigrationScriptVersion3:MigrationScript
@@ -12,8 +10,6 @@ namespace AtomicDb.Migrations
 
         public MigrationScriptVersion3() : base(3)
         {
-            var jdate = DateHelper.CurrentDateTimeUtc();
-
             Commands.Add(CreateTableWordStats);
             Commands.Add(CreateIndexWordStats);
         }

@@ -93,35 +93,35 @@ namespace Core.Engine
                 var words = WordRx.Matches(scanText).Cast<Match>().ToList();
                 foreach (Match s in SentenceRx.Matches(scanText))
                 {
-                    var sw = words.Where(w => w.Index >= s.Index && w.Index < s.Index + s.Length).ToList();
-                    if (sw.Count == 0)
+                    var sentenceWords = words.Where(w => w.Index >= s.Index && w.Index < s.Index + s.Length).ToList();
+                    if (sentenceWords.Count == 0)
                     {
                         continue;
                     }
-                    var sentence = new Sentence { Paragraph = para, TheSentence = text.Substring(s.Index, s.Length).Trim(), Words = sw.Count };
+                    var sentence = new Sentence { Paragraph = para, TheSentence = text.Substring(s.Index, s.Length).Trim(), Words = sentenceWords.Count };
                     sentences.Add(sentence);
                     if (checkPunctuation)
                     {
                         punctuation.Check(sentence, s.Value);
                     }
-                    Add(SmartEditScans.SentenceStarter, sw[0].Value.ToLower(), para, sw[0].Value);
-                    CheckWords(sw, scanText, para, homonyms);
-                    for (var i = 0; i < sw.Count; i++)
+                    Add(SmartEditScans.SentenceStarter, sentenceWords[0].Value.ToLower(), para, sentenceWords[0].Value);
+                    CheckWords(sentenceWords, scanText, para, homonyms);
+                    for (var i = 0; i < sentenceWords.Count; i++)
                     {
-                        var key = sw[i].Value.ToLower().Replace('’', '\'');
-                        for (var n = 1; n <= longest && i + n <= sw.Count; n++)
+                        var key = sentenceWords[i].Value.ToLower().Replace('’', '\'');
+                        for (var n = 1; n <= longest && i + n <= sentenceWords.Count; n++)
                         {
-                            var last = sw[i + n - 1];
+                            var last = sentenceWords[i + n - 1];
                             if (n > 1)
                             {
-                                var gap = scanText.Substring(sw[i + n - 2].Index + sw[i + n - 2].Length, last.Index - sw[i + n - 2].Index - sw[i + n - 2].Length).Trim();
+                                var gap = scanText.Substring(sentenceWords[i + n - 2].Index + sentenceWords[i + n - 2].Length, last.Index - sentenceWords[i + n - 2].Index - sentenceWords[i + n - 2].Length).Trim();
                                 if (gap.Length > 0 && gap != "-")
                                 {
                                     break;
                                 }
                                 key += " " + last.Value.ToLower().Replace('’', '\'');
                             }
-                            var fragment = text.Substring(sw[i].Index, last.Index + last.Length - sw[i].Index);
+                            var fragment = text.Substring(sentenceWords[i].Index, last.Index + last.Length - sentenceWords[i].Index);
                             if (n >= files.Settings.MinPhraseWords && n <= phraseWords)
                             {
                                 Add(SmartEditScans.Phrases, key, para, fragment);
@@ -148,15 +148,15 @@ namespace Core.Engine
                 }
             }
             var covered = new Dictionary<string, int>();
-            foreach (var q in PhraseCounterList)
+            foreach (var phrase in PhraseCounterList)
             {
-                var w = q.Word1.Split(' ');
-                for (var n = files.Settings.MinPhraseWords; n < w.Length; n++)
+                var words = phrase.Word1.Split(' ');
+                for (var n = files.Settings.MinPhraseWords; n < words.Length; n++)
                 {
-                    for (var i = 0; i + n <= w.Length; i++)
+                    for (var i = 0; i + n <= words.Length; i++)
                     {
-                        var key = string.Join(" ", w, i, n);
-                        covered[key] = Math.Max(q.Count, covered.TryGetValue(key, out var c) ? c : 0);
+                        var key = string.Join(" ", words, i, n);
+                        covered[key] = Math.Max(phrase.Count, covered.TryGetValue(key, out var c) ? c : 0);
                     }
                 }
             }
@@ -176,11 +176,11 @@ namespace Core.Engine
             punctuation.Finish();
         }
 
-        private void CheckWords(List<Match> sw, string scanText, ISmartParagraph para, HashSet<string> homonyms)
+        private void CheckWords(List<Match> sentenceWords, string scanText, ISmartParagraph para, HashSet<string> homonyms)
         {
-            for (var k = 0; k < sw.Count; k++)
+            for (var k = 0; k < sentenceWords.Count; k++)
             {
-                var word = sw[k].Value;
+                var word = sentenceWords[k].Value;
                 var lower = word.ToLower();
                 if (lower.Length > 2 && !CommonWords.Contains(lower))
                 {
@@ -199,7 +199,7 @@ namespace Core.Engine
                     Add(SmartEditScans.Acronyms, word, para, word);
                 }
                 else if (k > 0 && char.IsUpper(word[0]) && word.Skip(1).Any(char.IsLower) && !word.StartsWith("I'") && !word.StartsWith("I’")
-                         && "\"“‘(".IndexOf(scanText[sw[k].Index - 1]) < 0
+                         && "\"“‘(".IndexOf(scanText[sentenceWords[k].Index - 1]) < 0
                          && !_ignoredNames.Contains(word))
                 {
                     Add(SmartEditScans.ProperNouns, word, para, word);

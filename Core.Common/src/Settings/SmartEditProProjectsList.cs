@@ -41,12 +41,8 @@ namespace Core.Common.Settings
                     for (var l = 0; l < lines.Count-1; l += 2)
                     {
                         var project = new Project();
-                        var sLine1 = lines[l];
-                        var sLine2 = lines[l+1];
-                        var s1 = StringsHelper.GetAfter(sLine1, "=", false);
-                        var s2 = StringsHelper.GetAfter(sLine2, "=", false);
-                        project.Name = s1;
-                        project.Folder = s2;
+                        project.Name = StringsHelper.GetAfter(lines[l], "=", false);
+                        project.Folder = StringsHelper.GetAfter(lines[l+1], "=", false);
                         Projects.Add(project);
                     }
                     Projects = Projects.OrderBy(p => p.Name).ToList();
