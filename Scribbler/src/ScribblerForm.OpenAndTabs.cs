@@ -670,7 +670,6 @@ namespace Scribbler.Forms
                 }
                 else if (item.ItemType == ItemType.Note)
                 {
-                    var fileName = this._bookService.GetFileName(item);
                     var note = this.ProcessNoteOpen(item);
                     if (note != null)
                     {
@@ -733,7 +732,7 @@ namespace Scribbler.Forms
                         this.xtraTabControlWordProcessor.SelectedTabPage = this.xtraTabControlWordProcessor.TabPages[index - 1];
                     }
 
-                    if (this.xtraTabControlWordProcessor.TabPages.Count() == 1 && this.xtraTabStartPage.PageVisible == false)
+                    if (this.xtraTabControlWordProcessor.TabPages.Count == 1 && this.xtraTabStartPage.PageVisible == false)
                     {
                         this.xtraTabStartPage.PageVisible = true;
                     }
@@ -741,7 +740,7 @@ namespace Scribbler.Forms
             }
             else
             {
-                if (this.xtraTabControlWordProcessor.TabPages.Count() > 1)
+                if (this.xtraTabControlWordProcessor.TabPages.Count > 1)
                 {
                     this.xtraTabStartPage.PageVisible = false;
                 }

@@ -43,10 +43,10 @@ namespace Scribbler.Forms
 
 				if (openFileDialog1.ShowDialog() == DialogResult.OK)
 				{
-					string f = Path.GetDirectoryName(openFileDialog1.FileName);
-					if (f != settings.AddFileFolder)
+					string folder = Path.GetDirectoryName(openFileDialog1.FileName);
+					if (folder != settings.AddFileFolder)
 					{
-						settings.AddFileFolder = f;
+						settings.AddFileFolder = folder;
 						_settingsService.SaveAppSettings(settings);
 					}
 					string[] filenames = openFileDialog1.FileNames;
@@ -767,7 +767,7 @@ namespace Scribbler.Forms
 					settings.LastUpdatedDate = DateTime.Now.ToShortDateString();
 					_settingsService.SaveAppSettings(settings);
 					var latest = updateAvail.LatestVersion.ToFloatDefault(1f);
-					var current = "4.3".ToFloatDefault(1f);
+					var current = AtomicConst.AtomicVersionNumber.ToFloatDefault(1f);
 					if (latest > current)
 					{
 						Logger.Log("Update available", Logtype.Info);

@@ -112,7 +112,7 @@ namespace Scribbler.Forms
                     Core.Engine.DataList results = LocalObject.DocScanner.GetDataList(ActiveResults);
                     if (results != null)
                     {
-                        if (results.Count() > 0)
+                        if (results.Count > 0)
                         {
                             int index = gridView.GetFocusedDataSourceRowIndex();
                             if (index == -1)
@@ -134,36 +134,36 @@ namespace Scribbler.Forms
         {
             try
             {
-                List<TreeItemViewModel> _sceneList = new List<TreeItemViewModel>();
+                List<TreeItemViewModel> sceneList = new List<TreeItemViewModel>();
                 if (Scope == SmartEditScope.Folder)
                 {
                     TreeList tree = GetActiveLeftTree();
                     if (tree.FocusedNode != null)
                     {
-                        TreeItemViewModel _focusedItem = (TreeItemViewModel)tree.GetDataRecordByNode(tree.FocusedNode);
-                        if (_focusedItem.ItemType == ItemType.Scene)
-                            _sceneList.Add(_focusedItem);
+                        TreeItemViewModel focusedItem = (TreeItemViewModel)tree.GetDataRecordByNode(tree.FocusedNode);
+                        if (focusedItem.ItemType == ItemType.Scene)
+                            sceneList.Add(focusedItem);
 
-                        _sceneList.AddRange(GetScenesFromParentNode(tree.FocusedNode));
+                        sceneList.AddRange(GetScenesFromParentNode(tree.FocusedNode));
                     }
                 }
                 else if (Scope == SmartEditScope.Document)
                 {
-                    TreeItemViewModel _rootItem = _viewModel.ContentTree.FirstOrDefault(i => i.ParentId == 0);
-                    if (_rootItem != null)
+                    TreeItemViewModel rootItem = _viewModel.ContentTree.FirstOrDefault(i => i.ParentId == 0);
+                    if (rootItem != null)
                     {
-                        GoToTreeItem(_rootItem, false, true);
-                        _sceneList.AddRange(GetScenesFromParentNode(treeListManuscript.Nodes[0]));
+                        GoToTreeItem(rootItem, false, true);
+                        sceneList.AddRange(GetScenesFromParentNode(treeListManuscript.Nodes[0]));
                     }
                 }
                 else
                 {
                     if (_wpPages.ActivePage != null)
                     {
-                        _sceneList.Add(_wpPages.ActivePage.PageItemDetails);
+                        sceneList.Add(_wpPages.ActivePage.PageItemDetails);
                     }
                 }
-                return _sceneList;
+                return sceneList;
 
             }
             catch (Exception ex)
@@ -353,13 +353,12 @@ namespace Scribbler.Forms
                 DevExpress.XtraRichEdit.API.Native.Document doc = _activePage.RichEdit.Document;
 
                 Paragraph paragraph = paragraphID < doc.Paragraphs.Count ? doc.Paragraphs[paragraphID] : null;
-                int ret = 0;
+                int offset = 0;
                 if (paragraph != null)
                 {
                     string text = doc.GetText(paragraph.Range);
                     if(text.Equals(paragraphText))
                     {
-                        DocumentRange range = doc.Range;
                         ISearchResult search1 = doc.StartSearch(fragment, SearchOptions.WholeWord, SearchDirection.Forward, paragraph.Range);
 
                         search1.FindNext();
@@ -369,11 +368,11 @@ namespace Scribbler.Forms
                         }
 
                     }
-                    ret = text.IndexOf(fragment);
-                    if (ret != -1)
+                    offset = text.IndexOf(fragment);
+                    if (offset != -1)
                     {
 
-                        return doc.CreateRange(paragraph.Range.Start.ToInt() + ret, fragment.Length);
+                        return doc.CreateRange(paragraph.Range.Start.ToInt() + offset, fragment.Length);
                     }
                 }
                 DocumentRange documentRange = doc.Range;
@@ -381,10 +380,10 @@ namespace Scribbler.Forms
                 search.FindNext();
                 if (search.CurrentResult != null)
                 {
-                     ret = paragraphText.IndexOf(fragment);
-                     if (ret != -1)
+                     offset = paragraphText.IndexOf(fragment);
+                     if (offset != -1)
                      {
-                         return doc.CreateRange(search.CurrentResult.Start.ToInt() + ret, fragment.Length);
+                         return doc.CreateRange(search.CurrentResult.Start.ToInt() + offset, fragment.Length);
                      }
                     
                 }
@@ -425,8 +424,8 @@ namespace Scribbler.Forms
                     // Open page if not open already
                     if (PageOpenAction(item, false))
                     {
-                        DevExpress.XtraRichEdit.API.Native.Document copyDoc = Scribbler.Code.WordProcessorHelper.RichEditBarController.RichEditControl.Document;
-                        if (copyDoc != null)
+                        DevExpress.XtraRichEdit.API.Native.Document activeDocument = Scribbler.Code.WordProcessorHelper.RichEditBarController.RichEditControl.Document;
+                        if (activeDocument != null)
                         {
                             DevExpress.XtraRichEdit.API.Native.Paragraph para = xpParagraph.Paragraph as DevExpress.XtraRichEdit.API.Native.Paragraph;
 
@@ -438,11 +437,11 @@ namespace Scribbler.Forms
                                 DocumentRange docRange = GetRangeStart(para.Index, text, fragment);
                                 if(docRange != null)
 	                            {
-                                    copyDoc.BeginUpdate();
-                                    copyDoc.CaretPosition = docRange.End;
-                                    copyDoc.Selection = docRange;
+                                    activeDocument.BeginUpdate();
+                                    activeDocument.CaretPosition = docRange.End;
+                                    activeDocument.Selection = docRange;
                                     Scribbler.Code.WordProcessorHelper.RichEditBarController.RichEditControl.ScrollToCaret();
-                                    copyDoc.EndUpdate();
+                                    activeDocument.EndUpdate();
                                 }
                                 else
 	                            {
@@ -466,11 +465,11 @@ namespace Scribbler.Forms
         {
             try
             {
-                if (smartEditFolderBtn.Down == true)
+                if (smartEditFolderBtn.Down)
                 {
                     Scope = SmartEditScope.Folder;
                 }
-                else if (smartEditDocumentBtn.Down == true)
+                else if (smartEditDocumentBtn.Down)
                 {
                     Scope = SmartEditScope.Document;
                 }
@@ -503,7 +502,7 @@ namespace Scribbler.Forms
         {
             try
             {
-                if (smartEditBtn.Down == true)
+                if (smartEditBtn.Down)
                 {
                     ShowSmartEditSection(false);
 

@@ -32,7 +32,7 @@ namespace Scribbler.Forms
 
         #region Event Handlers
 
-        private void RedundanciesFocuesedRowChanged()
+        private void RedundanciesFocusedRowChanged()
         {
             try
             {
@@ -42,10 +42,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView20.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.RedundenciesCounterList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.RedundenciesCounterList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListRedundancies.DataSource = obj.ParagraphList;
+                    treeListRedundancies.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -62,7 +62,7 @@ namespace Scribbler.Forms
 
         private void RedundanciesFocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
         {
-            RedundanciesFocuesedRowChanged();
+            RedundanciesFocusedRowChanged();
         }
 
         private void AcronymsFocusedRowChanged()
@@ -75,10 +75,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView17.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.AcronymsList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.AcronymsList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListAcronyms.DataSource = obj.ParagraphList;
+                    treeListAcronyms.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -108,10 +108,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView15.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.ProperNounsList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.ProperNounsList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListNouns.DataSource = obj.ParagraphList;
+                    treeListNouns.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -141,10 +141,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView12.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.TagCounterList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.TagCounterList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListTags.DataSource = obj.ParagraphList;
+                    treeListTags.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -174,10 +174,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView3.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.AdverbCounterList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.AdverbCounterList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListAdverbs.DataSource = obj.ParagraphList;
+                    treeListAdverbs.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -207,10 +207,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView4.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.MonitoredWordList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.MonitoredWordList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListMonitored.DataSource = obj.ParagraphList;
+                    treeListMonitored.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -240,10 +240,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView7.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.HomonymCounterList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.HomonymCounterList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListMisused.DataSource = obj.ParagraphList;
+                    treeListMisused.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -275,10 +275,10 @@ namespace Scribbler.Forms
                 var i = gridView8.GetFocusedDataSourceRowIndex();
                 if (i >= 0 && i < LocalObject.DocScanner.SentenceLengths.Count)
                 {
-                    var obj = LocalObject.DocScanner.SentenceLengths[i];
-                    if (obj != null)
+                    var sentenceLength = LocalObject.DocScanner.SentenceLengths[i];
+                    if (sentenceLength != null)
                     {
-                        treeListSentenceLength.DataSource = obj.Sentences;
+                        treeListSentenceLength.DataSource = sentenceLength.Sentences;
                     }
                     else
                     {
@@ -309,10 +309,10 @@ namespace Scribbler.Forms
                 }
 
                 var i = gridView14.GetFocusedDataSourceRowIndex();
-                var obj = LocalObject.DocScanner.SentenceStarterCounterList.GetItem(i);
-                if (obj != null)
+                var counter = LocalObject.DocScanner.SentenceStarterCounterList.GetItem(i);
+                if (counter != null)
                 {
-                    treeListSenStart.DataSource = obj.ParagraphList;
+                    treeListSenStart.DataSource = counter.ParagraphList;
                 }
                 else
                 {
@@ -344,10 +344,10 @@ namespace Scribbler.Forms
                 var i = gridView9.GetFocusedDataSourceRowIndex();
                 if (i >= 0 && i < LocalObject.PuncValidator.PunctuationResultsList.Count)
                 {
-                    var obj = LocalObject.PuncValidator.PunctuationResultsList[i];
-                    if (obj != null)
+                    var punctuationResult = LocalObject.PuncValidator.PunctuationResultsList[i];
+                    if (punctuationResult != null)
                     {
-                        treeListPunctuation.DataSource = obj.GetResultsList();
+                        treeListPunctuation.DataSource = punctuationResult.GetResultsList();
                     }
                     else
                     {
@@ -447,7 +447,7 @@ namespace Scribbler.Forms
             while (start != SmartEditScans.None)
             {
                 data = LocalObject.DocScanner.GetDataList(start);
-                if (data != null && data.Count() > 0)
+                if (data != null && data.Count > 0)
                 {
                     break;
                 }
@@ -536,17 +536,17 @@ namespace Scribbler.Forms
                 if (gridView != null && gridView.RowCount > 0 && gridView.SelectedRowsCount > 0)
                 {
                     var i = gridView.GetFocusedDataSourceRowIndex();
-                    var obj = gridView.DataSource as List<CountStruct>;
-                    if (obj != null)
+                    var counters = gridView.DataSource as List<CountStruct>;
+                    if (counters != null)
                     {
-                        var cs = obj[i];
+                        var counter = counters[i];
                         try
                         {
 
                             gridView.GridControl.BeginUpdate();
 
-                            ProjFiles.AddToExclusionList(cs.Word1, ActiveResults, null);
-                            LocalObject.DocScanner.FlushFromResults(cs, ref obj);
+                            ProjFiles.AddToExclusionList(counter.Word1, ActiveResults, null);
+                            LocalObject.DocScanner.FlushFromResults(counter, ref counters);
 
                             if (ActiveResults == SmartEditScans.Adverbs)
                             {
@@ -582,7 +582,7 @@ namespace Scribbler.Forms
                             }
                             else if (ActiveResults == SmartEditScans.Redundancies)
                             {
-                                RedundanciesFocuesedRowChanged();
+                                RedundanciesFocusedRowChanged();
                             }
                             else if (ActiveResults == SmartEditScans.Homonym)
                             {

@@ -101,20 +101,20 @@ namespace Scribbler.Forms
         {
             try
             {
-                TreeItemViewModel v = (TreeItemViewModel)e.Node.TreeList.GetDataRecordByNode(e.Node);
-                if (v != null)
+                TreeItemViewModel item = (TreeItemViewModel)e.Node.TreeList.GetDataRecordByNode(e.Node);
+                if (item != null)
                 {
-                    if (v.ItemType == ItemType.Book)
+                    if (item.ItemType == ItemType.Book)
                     {
                         e.NodeImageIndex = -1;
                     }
-                    else if (v.ItemType == ItemType.Scene)
+                    else if (item.ItemType == ItemType.Scene)
                     {
-                        if (ActiveSmartEditResultItem == v && Settings != null && Settings.TrackScene && panelControlRight.Visible)
+                        if (ActiveSmartEditResultItem == item && Settings != null && Settings.TrackScene && panelControlRight.Visible)
                         {
                             e.NodeImageIndex = 60;
                         }
-                        else if (_activeItem == v)
+                        else if (_activeItem == item)
                         {
                             e.NodeImageIndex = 53;
                         }
@@ -123,9 +123,9 @@ namespace Scribbler.Forms
                             e.NodeImageIndex = 2;
                         }
                     }
-                    else if (v.ItemType == ItemType.Note)
+                    else if (item.ItemType == ItemType.Note)
                     {
-                        if (_activeItem == v)
+                        if (_activeItem == item)
                         {
                             e.NodeImageIndex = 54;
                         }
@@ -134,7 +134,7 @@ namespace Scribbler.Forms
                             e.NodeImageIndex = 6;
                         }
                     }
-                    else if (v.ItemType == ItemType.Folder)
+                    else if (item.ItemType == ItemType.Folder)
                     {
                         if (e.Node.Expanded)
                         {
@@ -145,14 +145,14 @@ namespace Scribbler.Forms
                             e.NodeImageIndex = 4;
                         }
                     }
-                    else if (v.ItemType == ItemType.Image)
+                    else if (item.ItemType == ItemType.Image)
                     {
                         e.NodeImageIndex = 1;
                     }
-                    else if (v.ItemType == ItemType.File)
+                    else if (item.ItemType == ItemType.File)
                     {
-                        _bookService.GetFileName(v);
-                        AddedFileTypes fileType = GeneralHelper.GetExternalFileType(v.FileExtension);
+                        _bookService.GetFileName(item);
+                        AddedFileTypes fileType = GeneralHelper.GetExternalFileType(item.FileExtension);
                         e.NodeImageIndex = GetImageForFileType(fileType);
                     }
                     else
@@ -288,8 +288,7 @@ namespace Scribbler.Forms
                     TreeList tree = GetActiveLeftTree();
                     if (FullEditingAllowedForTree(tree) && tree.FocusedNode != null)
                     {
-                        var q = tree.GetDataRecordByNode(tree.FocusedNode);
-                        var selectedItem = (TreeItemViewModel)q;
+                        var selectedItem = (TreeItemViewModel)tree.GetDataRecordByNode(tree.FocusedNode);
                         if (selectedItem != null)
                         {
                             TreeItemViewModel newDoc = _bookService.CreateDocument(selectedItem.ItemSection, "New scene", selectedItem.ID, tree.FocusedNode.Nodes.Count);
@@ -339,8 +338,7 @@ namespace Scribbler.Forms
                     TreeList tree = GetActiveLeftTree();
                     if (FullEditingAllowedForTree(tree) && tree.FocusedNode != null)
                     {
-                        var q = tree.GetDataRecordByNode(tree.FocusedNode);
-                        var selectedItem = (TreeItemViewModel)q;
+                        var selectedItem = (TreeItemViewModel)tree.GetDataRecordByNode(tree.FocusedNode);
                         if (selectedItem != null)
                         {
                             TreeItemViewModel newDoc = _bookService.CreateNote(selectedItem.ItemSection, "New note", selectedItem.ID, tree.FocusedNode.Nodes.Count);
@@ -395,8 +393,7 @@ namespace Scribbler.Forms
                     TreeList tree = GetActiveLeftTree();
                     if (FullEditingAllowedForTree(tree) && tree.FocusedNode != null)
                     {
-                        var q = tree.GetDataRecordByNode(tree.FocusedNode);
-                        var selectedItem = (TreeItemViewModel)q;
+                        var selectedItem = (TreeItemViewModel)tree.GetDataRecordByNode(tree.FocusedNode);
                         if (selectedItem != null)
                         {
                             TreeItemViewModel newDoc = _bookService.CreateFolder(selectedItem.ItemSection, "", selectedItem.ID, tree.FocusedNode.Nodes.Count);
@@ -435,8 +432,7 @@ namespace Scribbler.Forms
             {
                 if (GetActiveLeftTree() == treeListFragments && treeListFragments.FocusedNode != null)
                 {
-                    var q = treeListFragments.GetDataRecordByNode(treeListFragments.FocusedNode);
-                    var selectedItem = (TreeItemViewModel)q;
+                    var selectedItem = (TreeItemViewModel)treeListFragments.GetDataRecordByNode(treeListFragments.FocusedNode);
 
                     if (selectedItem != null && selectedItem.ItemType != ItemType.Book)
                     {
@@ -481,8 +477,7 @@ namespace Scribbler.Forms
             {
                 if (GetActiveLeftTree() == treeListManuscript && treeListManuscript.FocusedNode != null)
                 {
-                    var q = treeListManuscript.GetDataRecordByNode(treeListManuscript.FocusedNode);
-                    var selectedItem = (TreeItemViewModel)q;
+                    var selectedItem = (TreeItemViewModel)treeListManuscript.GetDataRecordByNode(treeListManuscript.FocusedNode);
 
                     if (selectedItem != null && selectedItem.ItemType != ItemType.Book)
                     {
@@ -590,8 +585,7 @@ namespace Scribbler.Forms
                 TreeList tree = GetActiveLeftTree();
                 if (tree.FocusedNode != null)
                 {
-                    var q = tree.GetDataRecordByNode(tree.FocusedNode);
-                    var selectedItem = (TreeItemViewModel)q;
+                    var selectedItem = (TreeItemViewModel)tree.GetDataRecordByNode(tree.FocusedNode);
                     if (selectedItem != null && selectedItem.ItemType != ItemType.Book)
                     {
                         var theList = GetModelForTree(tree);
@@ -711,8 +705,7 @@ namespace Scribbler.Forms
 
         private void ResetNodePositions(TreeListNode ParentNode, TreeListNode UpdatedNode)
         {
-            var myModelObj = (TreeItemViewModel)UpdatedNode.TreeList.GetDataRecordByNode(UpdatedNode);
-            var newPID = (TreeItemViewModel)ParentNode.TreeList.GetDataRecordByNode(ParentNode);
+            var parentItem = (TreeItemViewModel)ParentNode.TreeList.GetDataRecordByNode(ParentNode);
             foreach (TreeListNode n in ParentNode.Nodes)
             {
                 var o = (TreeItemViewModel)n.TreeList.GetDataRecordByNode(n);
@@ -720,7 +713,7 @@ namespace Scribbler.Forms
             }
             List<TreeItemViewModel> listOfMe = GetModelForTree(ParentNode.TreeList);
 
-            newPID.SortListOfMe(listOfMe);
+            parentItem.SortListOfMe(listOfMe);
         }
 
         private void BeforeDragNode(object sender, BeforeDragNodeEventArgs e)
@@ -751,7 +744,6 @@ namespace Scribbler.Forms
                 GetStateObjectForTree(node.TreeList).SaveState();
 
                 var myModelObj = (TreeItemViewModel)node.TreeList.GetDataRecordByNode(node);
-                var newPID = (TreeItemViewModel)dest.TreeList.GetDataRecordByNode(dest);
 
                 if (myModelObj.ID != myModelObj.ParentId)
                 {

@@ -557,9 +557,9 @@ namespace Scribbler.Forms
                     _bookService.DeleteLockFile();
                 }
             }
-            catch (Exception exx)
+            catch (Exception ex)
             {
-                Logger.LogException(exx, true);
+                Logger.LogException(ex, true);
             }
         }
     }

@@ -26,7 +26,7 @@ namespace Scribbler.Forms
             labelControl2.Text = $@"Character Count: {counts.CharacterCount:n0}";
         }
 
-        private void PageFourListDlg_KeyDown(object sender, KeyEventArgs e)
+        private void InformationDlg_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {
@@ -99,7 +99,7 @@ namespace Scribbler.Forms
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Information";
-            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.PageFourListDlg_KeyDown);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.InformationDlg_KeyDown);
             this.ResumeLayout(false);
             this.PerformLayout();
 
